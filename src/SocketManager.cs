@@ -1,0 +1,212 @@
+using System;
+using UnityEngine;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+public class SocketManager : Base {
+    private Socket clientSocket;
+    private string curIP;
+    /// <summary>
+    /// 开启一个线程
+    /// </summary>
+    private Thread receiveThread;
+    private Thread sendThread;
+
+
+    private byte[] receiveBytes;//存储接受数据的字节变量
+    private byte[] sendBytes;
+
+    private int index;
+/// <summary>
+/// 链接服务器
+/// </summary>
+/// <param name="_currIP">本次访问的IP地址</param>
+public void Connect(string _currIP=null) {
+        curIP = string.IsNullOrEmpty(_currIP)? AppConst.SocketAddress : _currIP;
+        try
+        {
+            clientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            IPAddress _ip = IPAddress.Parse(curIP);
+            IPEndPoint _end = new IPEndPoint(_ip, AppConst.SocketPort);
+            IAsyncResult _ar = clientSocket.BeginConnect(_end, ConnectSuccess, clientSocket);
+			
+			//超过5秒钟无反应，则表示超时，取消此连接请求
+			bool _isSuccess = _ar.AsyncWaitHandle.WaitOne(5000, true);
+			if (!_isSuccess)
+            {
+                ConnectOutTime();
+			}
+            else
+            {
+                index = 0;
+                StartReceiveMSG();
+            }
+			
+        }
+        catch (Exception _ex)
+        {
+            ConnectFail();
+            GlobalMethods.Debug_LogError(_ex);
+        }
+	}
+
+    /// <summary>
+    /// 断网重连
+    /// </summary>
+    /// <param name="_max">重连次数，默认3次</param>
+    void Reconnect(int _max=0)
+    {
+        _max = _max==0 ? 3 : _max;
+        Close();
+        if (index <= _max)
+        {
+            Connect();
+        }
+        else
+        {
+            GlobalMethods.Debug_LogError(string.Format("尝试重新链接次数已超过{0}次，与服务器链接已断开",_max));
+            index = 0;
+        }
+        index += 1;
+    }
+
+    /// <summary>
+    /// 关闭连接释放资源
+    /// </summary>
+    void Close()
+    {
+        if (!clientSocket.Connected)
+        {
+            return;
+        }
+        if (receiveThread != null)
+        {
+            receiveThread.Abort();
+            receiveThread = null;
+        }
+        if (clientSocket != null && clientSocket.Connected)
+        {
+            clientSocket.Close();
+            clientSocket = null;
+        }
+    }
+
+    /// <summary>
+    /// 接收服务器的信息
+    /// </summary>
+    void StartReceiveMSG()
+    {
+        receiveThread = new Thread(ReceiveSocket);
+        receiveThread.Name = "ReceiveThread";
+        receiveThread.IsBackground = true;
+        receiveThread.Start();
+    }
+
+    private void ReceiveSocket()
+    {
+        while (true)
+        {
+            if (!clientSocket.Connected)
+            {
+                GlobalMethods.Debug_LogError("与服务器链接已断开,正在尝试重新链接···");
+                Reconnect();
+                break;
+            }
+
+            try
+            {
+                receiveBytes = new byte[clientSocket.ReceiveBufferSize];
+                int _receiveLength = clientSocket.Receive(receiveBytes);
+
+                if (_receiveLength <= 0)
+                {
+                    Reconnect();
+                }
+                GlobalMethods.Debug_LogError(Encoding.Default.GetString(receiveBytes));
+            }
+            catch (Exception _ex)
+            {
+                GlobalMethods.Debug_LogError("从服务器获取信息失败："+_ex);
+                Reconnect();
+                break;
+            }
+        }
+    }
+
+    /// <summary>
+    /// 发送信息到服务器
+    /// </summary>
+    /// <param name="_sendBytes"></param>
+    public void StartSendMSG(byte[] _sendBytes)
+    {
+        sendBytes =_sendBytes;
+        sendThread = new Thread(SendSocket);
+        sendThread.Name = "SendThread";
+        sendThread.IsBackground = true;
+        sendThread.Start();
+    }
+    private void SendSocket()
+    {
+        if (!clientSocket.Connected)
+        {
+            GlobalMethods.Debug_LogError("与服务器链接已断开,正在尝试重新链接···");
+            Reconnect();
+            return;
+        }
+        try
+        {
+            IAsyncResult _ar = clientSocket.BeginSend(sendBytes, 0, sendBytes.Length, 0, SendSuccess, clientSocket);
+            bool _isSuccess = _ar.AsyncWaitHandle.WaitOne(5000, true);
+            if (!_isSuccess)
+            {
+                SendOutTime();
+            }
+        }
+        catch (Exception _ex)
+        {
+            GlobalMethods.Debug_LogError("发送失败：" + _ex);
+            SendFail();
+        }
+    }
+
+    #region 链接服务器回调函数
+
+    private void ConnectSuccess(IAsyncResult _ar)
+    {
+        GlobalMethods.Debug_LogError("强链接成功");
+    }
+
+    private void ConnectOutTime()
+    {
+        Reconnect();
+        GlobalMethods.Debug_LogError("强链接超时，正在尝试重新链接···");
+    }
+
+    private void ConnectFail()
+    {
+        GlobalMethods.Debug_LogError("强链接失败，正在尝试重新链接···");
+    }
+
+    #endregion
+
+    #region 服务器发消息回调函数
+
+    private void SendSuccess(IAsyncResult _ar)
+    {
+        GlobalMethods.Debug_LogError("发送消息成功");
+    }
+
+    private void SendOutTime()
+    {
+        Reconnect();
+        GlobalMethods.Debug_LogError("发送消息超时");
+    }
+
+    private void SendFail()
+    {
+        GlobalMethods.Debug_LogError("发送消息失败");
+    }
+
+    #endregion
+}

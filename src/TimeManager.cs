@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class TimeManager : Base {
+    void Start() {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
