@@ -13,12 +13,15 @@ public class AppFacade : Facade
         RegisterView(MenuView.GetInstance(gameObject));
         RegisterView(CaseView.GetInstance(gameObject));
         RegisterView(WarningView.GetInstance(gameObject));
+        RegisterView(SearchView.GetInstance(gameObject));
 
         RegisterController("ShareCommand", new ShareCommand());
         RegisterController("SundryCommand", new SundryCommand());
         RegisterController("FileCommand", new FileCommand());
         RegisterController("AssetCommand", new AssetCommand());
         RegisterController("UICommand", new UICommand());
+        RegisterController("DebugCommand", new DebugCommand());
+        RegisterController("EncodeCommand", new EncodeCommand());
 
         if(GlobalInformation.isNeedUpdateDB){
             gameObject.GetComponent<UpdateLocalDatabase>().StartUpdateLocalDB();

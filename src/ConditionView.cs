@@ -186,7 +186,7 @@ public class ConditionView : Mediator
         zsPanel.text = tempCase.complaint;
 
         //现代史
-        xdsPanel.text = tempCase.personal_history;
+        xdsPanel.text = tempCase.present_illness;
 
         //既往史
         jwsPanel.text = tempCase.past_illness;
