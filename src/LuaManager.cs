@@ -66,7 +66,7 @@ public class LuaManager : Base
                     GlobalMethods.Debug_LogError(_key + "不在数据目录内");
                     continue;
                 }
-                if (!outFileDictionary.ContainsKey(_key)||!inFileDictionary[_key].Equals(outFileDictionary[_key]))
+                if (!outFileDictionary.ContainsKey(_key)||!inFileDictionary[_key].Equals(GlobalMethods.md5file(AppConst.DataPath + _key)))
                 {
                     yield return StartCoroutine(CopyFile(_path, AppConst.DataPath, _key));
                 }
