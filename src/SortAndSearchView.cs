@@ -129,7 +129,7 @@ public class SortAndSearchView : Mediator {
     private void DataLoad(TableData data, string panelName) {
         searchInput.text = string.Empty;
         DataBaseProxy dataBase = DataBaseProxy.GetInstance();
-        SqliteDataReader reader = dataBase.SelectWhere(data.tableName, data.items, data.clo, data.operation, data.value, data.orderByItem, data.groupId, data.andOR, combined: data.combined);
+        SqliteDataReader reader = dataBase.SelectWhere(data.tableName, data.items, data.clo, data.operation, data.value, data.orderByItem, data.groupId, data.andOR, Combined: data.combined);
         OptionInit(panelName, reader);
         dataBase.CloseSqlConnection();
     }
