@@ -8,6 +8,7 @@ using Xunit;
 public class DataBaseProxyTests : IDisposable
 {
     readonly string file = Path.Combine(Path.GetTempPath(), "dbproxy-" + Guid.NewGuid().ToString("N") + ".db");
+    readonly string appFile = AppConst.DatabaseFilePath;
     readonly DataBaseProxy db;
 
     public DataBaseProxyTests()
@@ -20,6 +21,7 @@ public class DataBaseProxyTests : IDisposable
     {
         db.CloseSqlConnection();
         File.Delete(file);
+        AppConst.DatabaseFilePath = appFile;
     }
 
     static List<string> Column(SqliteDataReader reader)
