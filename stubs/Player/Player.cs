@@ -28,9 +28,9 @@ public class PlayerCommands
             {
                 case "show": output.Write(Show()); break;
                 case "click": Report(Click(rest), rest); break;
-                case "type": { string[] a = Split2(rest); Report(Type(a[0], a[1]), a[0]); break; }
-                case "slide": { string[] a = Split2(rest); Report(Slide(a[0], Num(a[1])), a[0]); break; }
-                case "scroll": { string[] a = Split2(rest); Report(Scroll(a[0], Num(a[1])), a[0]); break; }
+                case "type": Report(TypeLine(rest), rest); break;
+                case "slide": { string[] a = SplitLast(rest); Report(Slide(a[0], Num(a[1])), a[0]); break; }
+                case "scroll": { string[] a = SplitLast(rest); Report(Scroll(a[0], Num(a[1])), a[0]); break; }
                 case "key": Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;
                 case "pause": Host.Pause(true); break;
                 case "resume": Host.Pause(false); break;
@@ -56,10 +56,19 @@ public class PlayerCommands
     }
 
     void Report(bool done, string path) { if (!done) output.WriteLine("no match: " + path); }
-    static string[] Split2(string s)
+    // PATH may hold spaces ("ListScroll View"): the value is the last word.
+    static string[] SplitLast(string s)
     {
-        int i = s.IndexOf(' ');
+        int i = s.LastIndexOf(' ');
         return i < 0 ? new[] { s, "" } : new[] { s.Substring(0, i), s.Substring(i + 1) };
+    }
+
+    // `type PATH TEXT`: PATH is the shortest leading part that names a reachable InputField.
+    bool TypeLine(string rest)
+    {
+        for (int i = rest.IndexOf(' '); i >= 0; i = rest.IndexOf(' ', i + 1))
+            if (Find<InputField>(rest.Substring(0, i)) != null) return Type(rest.Substring(0, i), rest.Substring(i + 1));
+        return Type(rest, "");
     }
     static float Num(string s) { return float.Parse(s.Trim(), CultureInfo.InvariantCulture); }
 

@@ -29,7 +29,8 @@ namespace UnityEngine
 
         public static bool Running { get; private set; } = true;
         public static int RequestsInFlight { get { return Thread.VolatileRead(ref s_requests); } }
-        public static void BeginRequest() { Interlocked.Increment(ref s_requests); }
+        static int s_begun;
+        public static void BeginRequest() { Interlocked.Increment(ref s_requests); Interlocked.Increment(ref s_begun); }
         public static void EndRequest() { Interlocked.Decrement(ref s_requests); }
 
         public static IEnumerable<GameObject> Roots
@@ -135,9 +136,11 @@ namespace UnityEngine
             int idle = 0;
             while (Running && idle < idleFrames && sw.Elapsed.TotalSeconds < timeoutSeconds)
             {
+                int begun = s_begun;
                 Frame();
                 Thread.Sleep(10);
-                idle = RequestsInFlight == 0 ? idle + 1 : 0;
+                // A loopback request can start and end within one frame: it still counts as busy.
+                idle = RequestsInFlight == 0 && begun == s_begun ? idle + 1 : 0;
             }
         }
 
