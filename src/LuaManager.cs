@@ -129,6 +129,7 @@ public class LuaManager : Base
             foreach (var t in _file)
             {
                 string _name = t.Split('|')[0];
+                if (!IsInsideFolder(AppConst.DataPath, _name)) continue;// 数据目录外的文件已在释放时跳过，不检查
                 string _md5Code = t.Split('|')[1];
                 if (outFileDictionary.ContainsKey(_name))
                 {
