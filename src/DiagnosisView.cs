@@ -314,7 +314,7 @@ public class DiagnosisView : Mediator
 
         TableData tableData = new TableData();
         tableData.tableName = "diag_3d_new_diagnosis";
-        tableData.items = new string[] { "name" };
+        tableData.items = new string[] { "id", "name" };
         // One "id =" condition per id, joined by OR, so a single query fetches every name.
         tableData.clo = new string[count];
         tableData.operation = new string[count];
@@ -331,11 +331,17 @@ public class DiagnosisView : Mediator
         var sqlGo = DataBaseProxy.GetInstance();
         var sql = sqlGo.SelectWhere(tableData.tableName, tableData.items, tableData.clo, tableData.operation, tableData.value, tableData.orderByItem, tableData.groupId, tableData.andOR, tableData.combined);
 
+        // Rows come back in name order, so each name is matched to its id, not to its position.
+        Dictionary<string, string> idToName = new Dictionary<string, string>();
         while (sql.Read())
         {
-            name.Add(sql.GetString(0));
+            idToName[sql.GetString(0)] = sql.GetString(1);
         }
         sqlGo.CloseSqlConnection();
+        foreach (string item in id)
+        {
+            name.Add(idToName[item]);
+        }
         return name;
     }
 

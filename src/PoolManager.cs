@@ -31,7 +31,7 @@ public class PoolManager:Base
         else {
             obj = Resources.Load(path) as GameObject;
         }
-        poolProxy.InitializeModel(obj, _parent, _maxSize, _dontDestroyOnLoad, _autoOptimize,_optimizeDelay,_optimizeInterval);
+        poolProxy.InitializeModel(obj, _parent, _maxSize, _dontDestroyOnLoad, _autoOptimize,_optimizeInterval,_optimizeDelay);
         PoolProxyDict.Add(_name, poolProxy);
 	}
 

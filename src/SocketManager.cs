@@ -123,7 +123,7 @@ public void Connect(string _currIP=null) {
                 {
                     Reconnect();
                 }
-                GlobalMethods.Debug_LogError(Encoding.Default.GetString(receiveBytes));
+                GlobalMethods.Debug_LogError(Encoding.Default.GetString(receiveBytes, 0, _receiveLength));
             }
             catch (Exception _ex)
             {
