@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -70,4 +73,21 @@ public static class AppHarness
     {
         return Player.Show();
     }
+
+    /// <summary>The visible nodes whose path ends with PATH, in drawing order.</summary>
+    public static IEnumerable<PlayerCommands.Node> At(string path)
+    {
+        return PlayerCommands.Visible().Where(n => PlayerCommands.PathMatches(n.Path, path));
+    }
+
+    public static bool Seen(string path) { return At(path).Any(); }
+
+    /// <summary>The Text of the visible node at PATH (the last drawn), or null when none is visible.</summary>
+    public static string TextAt(string path)
+    {
+        return At(path).Select(n => n.Go.GetComponent<Text>()).LastOrDefault(t => t != null)?.text;
+    }
+
+    /// <summary>The server's request log since MARK.</summary>
+    public static List<string> Since(int mark) { return Server.Log.Skip(mark).ToList(); }
 }

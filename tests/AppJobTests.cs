@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
+using static AppHarness;
 
 // The jobs of /work/shared/JOBS.md (1-8, 16, 17, 25) through the player's scene and loop.
 public class AppJobTests
@@ -19,19 +20,6 @@ public class AppJobTests
     static readonly JObject Data = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json")));
 
     // ---- what the screen shows ----
-
-    static IEnumerable<PlayerCommands.Node> At(string path)
-    {
-        return PlayerCommands.Visible().Where(n => PlayerCommands.PathMatches(n.Path, path));
-    }
-
-    static bool Seen(string path) { return At(path).Any(); }
-
-    /// <summary>The Text of the visible node at PATH (the last drawn), or null when none is visible.</summary>
-    static string TextAt(string path)
-    {
-        return At(path).Select(n => n.Go.GetComponent<Text>()).LastOrDefault(t => t != null)?.text;
-    }
 
     /// <summary>The menu's case rows in order: "id: complaint badge..." from what is visible.</summary>
     static List<string> Rows()
@@ -50,8 +38,6 @@ public class AppJobTests
     }
 
     static Color TextColor(string path) { return GameObject.Find("Canvas").transform.Find(path).GetComponentInChildren<Text>().color; }
-
-    static List<string> Since(int mark) { return AppHarness.Server.Log.Skip(mark).ToList(); }
 
     /// <summary>What Debug.Log (stderr) received while the action ran: where the analytics stand-in reports.</summary>
     static string Logged(Action action)

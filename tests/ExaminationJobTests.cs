@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static AppHarness;
 
 // The examination's jobs of /work/shared/JOBS.md (9-15) through the player's scene and loop.
 public class ExaminationJobTests
@@ -17,18 +18,6 @@ public class ExaminationJobTests
     const string CheckResult = "CheckResultPanel/Panel/", Warning = "WarningPanel/BackGround/";
 
     // ---- what the screen shows ----
-
-    static IEnumerable<PlayerCommands.Node> At(string path)
-    {
-        return PlayerCommands.Visible().Where(n => PlayerCommands.PathMatches(n.Path, path));
-    }
-
-    static bool Seen(string path) { return At(path).Any(); }
-
-    static string TextAt(string path)
-    {
-        return At(path).Select(n => n.Go.GetComponent<Text>()).LastOrDefault(t => t != null)?.text;
-    }
 
     /// <summary>The visible children of the node at PATH, one a row: "name [x]/[ ] locked text text..."
     /// (the child's name without "(Clone)", its toggle, then every visible Text under it).</summary>
@@ -51,8 +40,6 @@ public class ExaminationJobTests
     }
 
     static bool Exists(string name) { return GameObject.Find("Canvas").transform.Find(name) != null; }
-
-    static List<string> Since(int mark) { return AppHarness.Server.Log.Skip(mark).ToList(); }
 
     /// <summary>The "result" of a GET to the server stand-in, with the fallback profile's authorization.</summary>
     static JToken Get(string path)
