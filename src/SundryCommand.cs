@@ -75,6 +75,8 @@ public class SundryCommand : ICommand
     /// </summary>
     private void LoadSceneByLoading(string _sceneName)
     {
+		// The new scene's AppFacade registers its own managers, commands and views.
+		Facade.Instance.Clear();
 		SceneManager.LoadScene("1_loading");
     }
 	#endregion

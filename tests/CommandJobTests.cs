@@ -92,6 +92,9 @@ public class CommandJobTests
         Assert.True(canvas == null, "the old scene is gone");
         Assert.True(GameObject.Find("Canvas") != null && GameObject.Find("GameManager") != null, "the scene is built again");
         Assert.Same(umeng, GameObject.Find("UmengManager"));
+        Host.RunFor(1.5f);
+        Host.RunUntilIdle();
+        Assert.True(AppHarness.Seen("CasePanel/InfoPanel/Button"), "the reloaded app opens its case again");
     }
 
     [Fact]
