@@ -138,7 +138,6 @@ namespace UnityEngine
             var t = new Texture2D(4, 4);
             return new Sprite { name = name, texture = t, rect = new Rect(0, 0, 4, 4) };
         }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
     }
 
     public class Texture2D : Object

@@ -22,23 +22,6 @@ namespace UnityEngine
         }
         public IEnumerator GetEnumerator() { for (int i = 0; i < m_children.Count; i++) yield return m_children[i]; }
 
-        public Vector3 position
-        {
-            get { return m_parent == null ? localPosition : m_parent.position + Vector3.Scale(m_parent.lossyScale, localPosition); }
-            set
-            {
-                if (m_parent == null) { localPosition = value; return; }
-                var s = m_parent.lossyScale; var d = value - m_parent.position;
-                localPosition = new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
-            }
-        }
-        public Quaternion rotation
-        {
-            get { return m_parent == null ? localRotation : m_parent.rotation * localRotation; }
-            set { localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
-        }
-        public Vector3 lossyScale { get { return m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); } }
-
         public void SetParent(Transform p) { SetParent(p, true); }
         // worldPositionStays is accepted; the local pose is kept either way (the UI has no world layout).
         public void SetParent(Transform p, bool worldPositionStays)
@@ -76,8 +59,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string n) { return Find(n); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
 
         public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
         public void SetSiblingIndex(int index)
@@ -88,7 +69,6 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void DetachChildren() { foreach (var c in m_children.ToArray()) c.SetParent(null); }
 
         internal virtual void CopyFrom(Transform s)
         {
@@ -98,46 +78,22 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
+        // No layout engine: the rect is the node's own size, centred on its pivot.
         public Vector2 pivot = new Vector2(0.5f, 0.5f), sizeDelta = new Vector2(100, 100), anchoredPosition;
 
-        public Rect rect
-        {
-            get
-            {
-                var pr = m_parent as RectTransform;
-                var size = sizeDelta;
-                if (pr != null) { var r = pr.rect; size += Vector2.Scale(anchorMax - anchorMin, r.size); }
-                return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
-            }
-        }
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
-            set { var d = value - offsetMin; sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot); }
-        }
+        public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
         public Vector2 offsetMax
         {
             get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
             set { var d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
         }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var pr = m_parent as RectTransform;
-            float parentSize = pr == null ? 0 : (axis == Axis.Horizontal ? pr.rect.width : pr.rect.height);
-            int i = (int)axis;
-            var s = sizeDelta;
-            if (i == 0) s.x = size - parentSize * (anchorMax.x - anchorMin.x); else s.y = size - parentSize * (anchorMax.y - anchorMin.y);
-            sizeDelta = s;
-        }
-        public enum Axis { Horizontal, Vertical }
 
         internal override void CopyFrom(Transform s)
         {
             base.CopyFrom(s);
             var r = s as RectTransform;
             if (r == null) return;
-            anchorMin = r.anchorMin; anchorMax = r.anchorMax; pivot = r.pivot; sizeDelta = r.sizeDelta; anchoredPosition = r.anchoredPosition;
+            pivot = r.pivot; sizeDelta = r.sizeDelta; anchoredPosition = r.anchoredPosition;
         }
     }
 }
