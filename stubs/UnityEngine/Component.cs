@@ -91,7 +91,6 @@ namespace UnityEngine
         }
         public void StopCoroutine(Coroutine routine) { Host.Stop(this, routine, null); }
         public void StopCoroutine(IEnumerator routine) { Host.Stop(this, null, routine); }
-        public void StopAllCoroutines() { Host.StopCoroutines(this); }
 
         public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time); }
         public void CancelInvoke() { Host.CancelInvoke(this, null); }

@@ -3,7 +3,6 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
-        public GameObject selectedObject;
         public bool used { get; private set; }
         public void Use() { used = true; }
     }
@@ -13,8 +12,6 @@ namespace UnityEngine.EventSystems
         public enum InputButton { Left, Right, Middle }
         public InputButton button;
         public Vector2 position;
-        public int clickCount = 1;
-        public GameObject pointerPress;
     }
 
     // Base of the UI components (UnityEngine.UI): a MonoBehaviour.

@@ -18,7 +18,6 @@ namespace UnityEngine.Events
         protected void Remove(Delegate d) { int i = m_calls.LastIndexOf(d); if (i >= 0) m_calls.RemoveAt(i); }
         protected Delegate[] Calls { get { return m_calls.ToArray(); } }
         public void RemoveAllListeners() { m_calls.Clear(); }
-        public int GetListenerCount() { return m_calls.Count; }
     }
 
     [Serializable]

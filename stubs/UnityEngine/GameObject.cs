@@ -10,7 +10,6 @@ namespace UnityEngine
         internal readonly List<Component> m_comps = new List<Component>();
         internal bool m_active = true, m_asset, m_keep;
         public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }

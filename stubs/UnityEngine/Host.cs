@@ -23,7 +23,6 @@ namespace UnityEngine
         static bool s_inFrame;
         static int s_requests;
         internal static int s_frame;
-        internal static float s_time, s_delta;
 
         internal static double Now { get { return s_clock.Elapsed.TotalSeconds; } }
 
@@ -82,9 +81,6 @@ namespace UnityEngine
             try
             {
                 s_frame++;
-                float t = (float)Now;
-                s_delta = s_frame == 1 ? 0f : t - s_time;
-                s_time = t;
                 s_keysNow.Clear();
                 s_keysNow.UnionWith(s_keysPending);
                 s_keysPending.Clear();

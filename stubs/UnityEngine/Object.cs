@@ -14,7 +14,6 @@ namespace UnityEngine
         readonly int m_id = ++s_ids;
 
         public virtual string name { get { return m_name; } set { m_name = value; } }
-        public int GetInstanceID() { return m_id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override int GetHashCode() { return m_id; }
         public override bool Equals(object other)

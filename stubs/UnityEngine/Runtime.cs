@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's scripting API (Debug, Time, Application, Screen, Input, attributes, Sprite, Texture2D, AssetBundle): the device and log side.
+// Stand-in for the Unity engine's scripting API (Debug, Application, Screen, Input, attributes, Sprite, Texture2D, AssetBundle): the device and log side.
 using System;
 using System.IO;
 using System.Net.NetworkInformation;
@@ -19,17 +19,6 @@ namespace UnityEngine
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogException(Exception exception) { Write("Exception: ", exception); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
-    }
-
-    public static class Time
-    {
-        public static float time { get { return Host.s_time; } }
-        public static float deltaTime { get { return Host.s_delta; } }
-        public static float unscaledDeltaTime { get { return Host.s_delta; } }
-        public static float realtimeSinceStartup { get { return (float)Host.Now; } }
-        public static int frameCount { get { return Host.s_frame; } }
-        public static float timeScale = 1f;
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
@@ -40,7 +29,6 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isMobilePlatform { get { return true; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
 
         // The installed package: env APP_DATA_PATH, else the nearest src folder (upwards) holding Resources/.
         public static string dataPath
@@ -104,7 +92,6 @@ namespace UnityEngine
     public static class Input
     {
         public static bool GetKeyUp(KeyCode key) { return Host.s_keysNow.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return Host.s_keysNow.Contains(key); }
     }
 
     public enum KeyCode
@@ -143,18 +130,7 @@ namespace UnityEngine
     public class Texture2D : Object
     {
         public int width, height;
-        byte[] m_png;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public bool LoadImage(byte[] data)
-        {
-            if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
-            m_png = data;
-            width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
-            height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
-            return true;
-        }
-        public byte[] EncodeToPNG() { return m_png ?? BlankPng(width, height); }
-
         // Grey 8-bit greyscale PNG: IHDR, one stored-deflate IDAT, IEND.
         internal static byte[] BlankPng(int w, int h)
         {
@@ -203,6 +179,5 @@ namespace UnityEngine
             if (binary == null) return null;
             return new AssetBundle { bytes = binary, name = "AssetBundle(" + binary.Length + " bytes)" };
         }
-        public void Unload(bool unloadAllLoadedObjects) { m_destroyed = true; }
     }
 }

@@ -19,8 +19,6 @@ namespace UnityEngine.UI
             get { return m_Position; }
             set { m_Position = value; }
         }
-        public float horizontalNormalizedPosition { get { return m_Position.x; } set { normalizedPosition = new Vector2(value, m_Position.y); } }
-        public float verticalNormalizedPosition { get { return m_Position.y; } set { normalizedPosition = new Vector2(m_Position.x, value); } }
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 
         void Update()

@@ -127,16 +127,6 @@ namespace UnityEngine.UI
         }
 
         public bool AnyTogglesOn() { return Toggle.Members(this).Exists(t => t.isOn); }
-
-        public IEnumerable<Toggle> ActiveToggles() { return Toggle.Members(this).FindAll(t => t.isOn); }
-
-        public void SetAllTogglesOff()
-        {
-            bool keep = allowSwitchOff;
-            allowSwitchOff = true;
-            foreach (var t in Toggle.Members(this)) t.isOn = false;
-            allowSwitchOff = keep;
-        }
     }
 
     public class Slider : Selectable
