@@ -14,6 +14,7 @@ public class AppFacade : Facade
         RegisterView(CaseView.GetInstance(gameObject));
         RegisterView(WarningView.GetInstance(gameObject));
         RegisterView(SearchView.GetInstance(gameObject));
+        RegisterView(DebugShow.GetInstance(gameObject));
 
         RegisterController("ShareCommand", new ShareCommand());
         RegisterController("SundryCommand", new SundryCommand());

@@ -1,9 +1,29 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class DebugShow : MonoBehaviour
+/// <summary>
+/// Mediator "DebugShowView": writes lines to the canvas's DebugText, from DebugShow.Show or a
+/// "ShowMSG" notification.
+/// </summary>
+public class DebugShow : Mediator
 {
     public static Text ShowText;
+
+    public override string Name
+    {
+        get { return "DebugShowView"; }
+    }
+
+    public override List<string> MsgList
+    {
+        get { return new List<string>(); }
+    }
+
+    public static DebugShow GetInstance(GameObject _go)
+    {
+        return _go.GetComponent<DebugShow>() ?? _go.AddComponent<DebugShow>();
+    }
 
     // Use this for initialization
     void Start()
@@ -16,4 +36,13 @@ public class DebugShow : MonoBehaviour
         ShowText.text += _info + System.Environment.NewLine;
     }
 
+    public override void Excute(INotifier _inotifier)
+    {
+        switch (_inotifier.Name)
+        {
+            case "ShowMSG":
+                Show(_inotifier.Body.ToString());
+                break;
+        }
+    }
 }

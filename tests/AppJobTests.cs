@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using Xunit;
 using static AppHarness;
 
-// The jobs of /work/shared/JOBS.md (1-8, 16, 17, 25) through the player's scene and loop.
+// The jobs of ../shared/JOBS.md (1-8, 16, 17, 25) through the player's scene and loop.
 public class AppJobTests
 {
     const string Profile = "tok,uid,Basic abc";

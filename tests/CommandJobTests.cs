@@ -197,6 +197,8 @@ public class CommandJobTests
     public void Job21_DebugCommandWritesTheLogLines()
     {
         AppHarness.Start();
+        Text debugText = GameObject.Find("DebugText").GetComponent<Text>();
+        string before = debugText.text;
         using (var log = new LogCapture())
         {
             Send("DebugCommand", "Log", "plain line");
@@ -208,6 +210,8 @@ public class CommandJobTests
             Assert.Equal(new[] { "plain line", "Warning: careful", "Error: **************System.InvalidOperationException: broken",
                 "Warning: ", "Error: **************", "" }, lines);
         }
+        string nl = Environment.NewLine;
+        Assert.Equal(before + "*****:System.InvalidOperationException: broken" + nl + "*****:" + nl, debugText.text);
     }
 
     [Fact]

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using static AppHarness;
 
-// The examination's jobs of /work/shared/JOBS.md (9-15) through the player's scene and loop.
+// The examination's jobs of ../shared/JOBS.md (9-15) through the player's scene and loop.
 public class ExaminationJobTests
 {
     const string Case = "782671c0019800ea";
