@@ -194,6 +194,10 @@ public class CaseView : Mediator
     {
         // curId is kept for the exam and share buttons, which fire after this call returns.
         curId = id;
+        // The results fetched by an earlier examination are dropped here, a frame before the
+        // exam button builds the views again, so the result screen keeps them until then.
+        Facade.Instance.ExcuteToView(new INotifier("CheckResultView", "RemovePanel", null, Name));
+        Facade.Instance.ExcuteToView(new INotifier("ReportResultView", "RemovePanel", null, Name));
         CaseDownload(id);
         Facade.Instance.ExcuteToController(new INotifier("UICommand", "AddView", Name, Name));
         ShowOrHide(true);

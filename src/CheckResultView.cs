@@ -86,6 +86,11 @@ public class CheckResultView : Mediator
             case "CheckReport":
                 CheckReport();
                 break;
+
+            case "RemovePanel":
+                Destroy(CheckResultPanel.gameObject);
+                Facade.Instance.RemoveView(Name);
+                break;
         }
     }
 

@@ -83,6 +83,10 @@ public class ReportResultView : Mediator
             case "Hide":
                 ShowOrHide(false);
                 break;
+            case "RemovePanel":
+                UnityEngine.Object.Destroy(reportResultPanel.gameObject);
+                Facade.Instance.RemoveView(Name);
+                break;
             default:
                 break;
         }

@@ -348,12 +348,19 @@ public class ExaminationJobTests
     }
 
     [Fact]
-    public void Job15_LeaveExamination_CancelStays_OKReturnsAndTearsDown_SecondBuildsAgain()
+    public void Job15_LeaveExamination_CancelStays_OKReturnsAndTearsDown_AnotherCaseStartsAfresh()
     {
+        const string Other = "5a1c3e0f2b7d4c11", Record = "CheckReportPanel/ListPanel/ScrollRect/Content", Labs = "AXReportPanel/ListPanel/ScrollRect/LayoutGroup";
         Exam();
+        Click("TottleGroup/CheckToggle");
+        Click("FrontPanel/腹部");
+        Click("LiftPanel/Panel/触诊");
+        Click(CheckResult + "CloseButton");
         Click("TottleGroup/AXToggle");
         Pick("血常规", "111");
         Click("SortAndSearchPanel/CheakButton");
+        Click(Labs + "/111");
+        Click("ReportResultPanel/TitlePanel/CloseButton");
         Click("AXReportPanel/TitlePanel/CloseButton");
 
         Click("IllnessPanel/TitlePanel/CloseButton");
@@ -368,13 +375,40 @@ public class ExaminationJobTests
         foreach (string panel in new[] { "IllnessPanel(Clone)", "AXReportPanel(Clone)", "CheckReportPanel(Clone)" })
             Assert.False(Exists(panel), panel);
 
+        Click("CasePanel/TitlePanel/TitlePanel/BackButton");
+        Click("MenuScroll View/Viewport/Content/2");
+        Click("ListScroll View/Viewport/Content/" + Other);
+        int mark = AppHarness.Server.Log.Count;
         Click("CasePanel/InfoPanel/Button");
+        Transform canvas = GameObject.Find("Canvas").transform;
+        foreach (string panel in new[] { "CheckResultPanel(Clone)", "ReportResultPanel(Clone)" })
+            Assert.Single(Enumerable.Range(0, canvas.childCount), i => canvas.GetChild(i).name == panel);
         Assert.Equal("病情", TextAt("IllnessPanel/TitlePanel/Text"));
         Assert.Contains("ConditionToggle [x]", AppHarness.Show());
+        Click("TottleGroup/CheckToggle");
+        Click("IllnessPanel/TitlePanel/RecordButton");
+        Assert.Empty(Rows(Record));
+        Click("CheckReportPanel/TitlePanel/CloseButton");
+        Click("FrontPanel/腹部");
+        Click("LiftPanel/Panel/触诊");
+        Assert.Equal("剑突下轻压痛，无反跳痛，肝脾肋下未触及", TextAt(CheckResult + "Scroll View/Viewport/Content"));
+        Assert.Contains(Since(mark), l => l.Contains("/api/physical_exam/result?history_id=" + Other + "&slug="));
+        Click(CheckResult + "CloseButton");
+        Click("IllnessPanel/TitlePanel/RecordButton");
+        Assert.Equal(new[] { "ChectResult_Item 腹部.触诊 剑突下轻压痛，无反跳痛，肝脾肋下未触及" }, Rows(Record));
+        Click("CheckReportPanel/TitlePanel/CloseButton");
+
         Click("TottleGroup/AXToggle");
         Assert.Equal(new[] { ":dbx 常规检查", "102:02 生化检查", "103:03 影像及特殊检查" }, Rows(Tree));
         Click("IllnessPanel/TitlePanel/RecordButton");
-        Assert.Empty(Rows("AXReportPanel/ListPanel/ScrollRect/LayoutGroup"));
+        Assert.Empty(Rows(Labs));
+        Click("AXReportPanel/TitlePanel/CloseButton");
+        Pick("血常规", "111");
+        Click("SortAndSearchPanel/CheakButton");
+        Click(Labs + "/111");
+        Assert.Contains("未见明显异常。", Rows(Report).Single());
+        Assert.Contains(Since(mark), l => l.Contains("/api/lab_exam/result?history_id=" + Other + "&lab_exam_id=111"));
+        Click("ReportResultPanel/TitlePanel/CloseButton");
         Click("AXReportPanel/TitlePanel/CloseButton");
         Click("TottleGroup/DiagnosisToggle");
         Assert.Equal(new[] { "AddButton" }, Rows("MainDiagnosisItem/Content"));
