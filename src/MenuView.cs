@@ -171,6 +171,8 @@ public class MenuView : Mediator
         JSONArray jsonArr = jsonObj.GetArray("result");
 
         Transform menuParent = CaseListPanel.Find("MenuScroll View/Viewport/Content");//获取父物体
+        // A second Open builds the list again, so the buttons of the first one go.
+        foreach (Transform child in menuParent) GameObject.Destroy(child.gameObject);
         //获取到科室列表
 
         //根据科室列表生成预制物

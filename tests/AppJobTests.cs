@@ -126,6 +126,9 @@ public class AppJobTests
         Assert.Equal(new[] { "5a1c3e0f2b7d4c11: 反复上腹痛伴反酸2月 is_new is_simple", "b2f7c4e1a8d03965: 乏力、食欲减退伴皮肤黄染1周 is_new is_recommend" }, Rows());
         Assert.Equal(selected, TextColor("CaseListPanel(Clone)/MenuScroll View/Viewport/Content/2"));
         Assert.Equal(Color.black, TextColor("CaseListPanel(Clone)/MenuScroll View/Viewport/Content/1"));
+
+        Notify("MenuView", "Open", null); // opened again: each department once
+        Assert.Equal(new[] { "1", "2", "3" }, At("MenuScroll View/Viewport/Content").Last().Go.transform.Cast<Transform>().Select(t => t.name));
     }
 
     [Fact]
