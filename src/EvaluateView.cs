@@ -118,8 +118,8 @@ public class EvaluateView : Mediator {
             form.Add("comment", comment);
 
             string tempURL = GlobalInformation.MainUrl + CaseHistory_EvaluateURL;
-            // ErrorCallBack is used for both a failed request and a short comment, so a network
-            // failure also shows the word-count warning.
+            // ErrorCallBack is used for both a failed request and a short comment; a failed
+            // request shows its own error rather than the word-count warning.
             ServerMgr.GetInstance.GetDataFromServer(tempURL, form, head, initInfo, ErrorCallBack);
 
         }
@@ -140,7 +140,7 @@ public class EvaluateView : Mediator {
     }
     private void ErrorCallBack(WWW www, params object[] param)
     {
-        WindowInfo windowInfo = new WindowInfo("不符合规定字数限制");
+        WindowInfo windowInfo = new WindowInfo(www == null ? "不符合规定字数限制" : www.error ?? www.text);
         INotifier notify = new INotifier("WarningView", "ShowWarningView", windowInfo, Name);
         Facade.Instance.ExcuteToView(notify);
     }

@@ -15,6 +15,7 @@ public class LoadingView : Mediator {
     private Image midImg;
     private float curValue;
     private Text loadingText;
+    private Tween loopTween, textTween, ringTween;
     #region Instance
     private static LoadingView instance;
     public override string Name
@@ -81,7 +82,7 @@ public class LoadingView : Mediator {
     {   
         Facade.Instance.ExcuteToController(new INotifier("UICommand", "RemoveView", Name,Name));
         ShowOrHide(false);
-
+        loopTween.Kill();
     }
     private void OpenPanel()
     {
@@ -100,18 +101,19 @@ public class LoadingView : Mediator {
     /// <summary>
     /// Two tweens drive the same curValue with the same timing; one updates the text and the other
     /// the ring, so both stay in step. Each call starts from the current value, so a target of 0.5
-    /// tweens from the last shown value to 0.5 over one second.
+    /// tweens from the last shown value to 0.5 over one second. A new target stops the pair of the
+    /// last one, so only one pair writes curValue.
     /// </summary>
     private void Progressvalue(float targetValue)
     {
-
-        DOTween.To(() => curValue, x => curValue = x, targetValue, 1).SetEase(Ease.Linear).SetDelay(0.2f)
+        if (textTween != null) { textTween.Kill(); ringTween.Kill(); }
+        textTween = DOTween.To(() => curValue, x => curValue = x, targetValue, 1).SetEase(Ease.Linear).SetDelay(0.2f)
               .OnUpdate(()=> {
                   // Rounding to two places before scaling gives whole percents, so 0.456 is shown
                   // as "46 %".
                   loadingText.text = Math.Round(curValue,2) * 100 + " %";
                   });
-        DOTween.To(() => curValue, x => curValue = x, targetValue, 1).SetEase(Ease.Linear).SetDelay(0.2f)
+        ringTween = DOTween.To(() => curValue, x => curValue = x, targetValue, 1).SetEase(Ease.Linear).SetDelay(0.2f)
             .OnUpdate(()=> {
                  circleImg.fillAmount = curValue;
                     }) ;
@@ -121,9 +123,10 @@ public class LoadingView : Mediator {
     private void LoopOption()
     {
 
-        // A loop of -1 repeats forever; it is never killed here, so calling Open again adds
-        // another looping tween.
-        midImg.DOFillAmount(0, 2).SetLoops(-1);
+        // A loop of -1 repeats forever; the one of an earlier Open is killed first, and Close
+        // kills it.
+        if (loopTween != null) loopTween.Kill();
+        loopTween = midImg.DOFillAmount(0, 2).SetLoops(-1);
 
     }
     #endregion

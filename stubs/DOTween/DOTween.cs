@@ -106,6 +106,12 @@ namespace DG.Tweening
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
     }
 
+    public static class TweenExtensions
+    {
+        /// <summary>Stops the tween where it is; it is not ticked again.</summary>
+        public static void Kill(this Tween t) { t.killed = true; }
+    }
+
     public static class ShortcutExtensions
     {
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
