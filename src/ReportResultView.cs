@@ -22,6 +22,8 @@ public class ReportResultView : Mediator
     private Transform resultListItem;
     private Transform resultTextItem;
     private Text titleText;
+    // The uncached id the open panel waits for; only its answer is filled in.
+    private string waitingID;
     public ReportResultView()
     { }
     //单例创建VIEW
@@ -100,6 +102,7 @@ public class ReportResultView : Mediator
             DataFill(downData[checkID], checkID);
         }else
         {
+            waitingID = checkID;
             ReportResultInis(checkID);
         }
         // The panel is registered with the UI command before it is shown; ClosePanel removes it
@@ -113,6 +116,7 @@ public class ReportResultView : Mediator
     {
         Facade.Instance.ExcuteToController(new INotifier("UICommand", "RemoveView", this.Name, this.Name));
         ShowOrHide(false);
+        waitingID = null;
         // Rows are destroyed on close, so the next open starts from an empty list even when it is
         // filled from the cache.
         ListClear();
@@ -136,10 +140,14 @@ public class ReportResultView : Mediator
     {
         JSONObject json = JSONObject.Parse(www.text).GetObject("result");
         string id = (string)param[0];
-        // Dictionary.Add throws if this id is already cached, for example when a second request
-        // for the same id returns after the first.
-        downData.Add(id, json);
-        DataFill(json, id);
+        // A second request for the same id may return after the first, so the cache entry is set,
+        // not added; an answer the panel no longer waits for is only cached.
+        downData[id] = json;
+        if (id == waitingID)
+        {
+            waitingID = null;
+            DataFill(json, id);
+        }
     }
 
     public void DataFill(JSONObject _JSONObject,string id)
@@ -152,9 +160,9 @@ public class ReportResultView : Mediator
             TextFill("序列","项目名称","检查结果","单位","参考范围");
             JSONArray jsonArray = _JSONObject[id].Array;
             int length = jsonArray.Length;
-            // The title comes from the first row, so an empty array throws here before the header
-            // row is followed by any data rows.
-            titleText.text = jsonArray[0].Obj.GetString("name");
+            // The title comes from the first row; an empty array leaves only the header row.
+            if (length > 0)
+                titleText.text = jsonArray[0].Obj.GetString("name");
             for (int i = 0; i < length; i++)
             {
                 string number = (i + 1).ToString();
@@ -202,8 +210,8 @@ public class ReportResultView : Mediator
                     {
                         range = range.Replace("\\", string.Empty).Replace(" ", string.Empty).Replace("\"", string.Empty);
                     }
-                    // A single-row table is always numbered "2", not "1".
-                    TextFill("2", name,result,unit,range);
+                    // A single-row table is numbered "1", as in the array branch.
+                    TextFill("1", name,result,unit,range);
                     break;
                 case "text":
                     titleText.text = _JSONObject[id].Obj.GetString("name");

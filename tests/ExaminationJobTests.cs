@@ -185,7 +185,7 @@ public class ExaminationJobTests
         Assert.Equal("ListResult_Item 2 中性粒细胞比例 86 % 50-70", table[2]);
         Click("ReportResultPanel/TitlePanel/CloseButton");
         Click(list + "/151");
-        Assert.Equal("ListResult_Item 2 C反应蛋白 56 mg/L 0-8", Rows(Report).Last());
+        Assert.Equal("ListResult_Item 1 C反应蛋白 56 mg/L 0-8", Rows(Report).Last());
         Click("ReportResultPanel/TitlePanel/CloseButton");
         Click(list + "/161");
         Assert.Equal("腹部B超", TextAt("ReportResultPanel/TitlePanel/Text"));
