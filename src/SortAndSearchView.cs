@@ -161,13 +161,9 @@ public class SortAndSearchView : Mediator {
     }
     //搜索的方法
     private void Search(string _key) {
-        //清空现有列表
-        idList.Clear();
-        nameList.Clear();
-        isLeaf.Clear();
         var _childCount = MenuPanel.childCount;
-        // An empty key returns after clearing the lists but before refreshing the list view or the
-        // menu bar.
+        // An empty key returns before the lists are cleared, so the list view, its lists and the
+        // menu bar stay as they are.
         if (_key == null || _key.Equals(string.Empty))
             return;
         else {
@@ -178,6 +174,10 @@ public class SortAndSearchView : Mediator {
 
             }
         }
+        //清空现有列表
+        idList.Clear();
+        nameList.Clear();
+        isLeaf.Clear();
         string tableName = null;
         switch (panelType) {
             case AppConst.PanelType.LibraryCheck:

@@ -198,6 +198,14 @@ public class ExaminationJobTests
         Assert.Equal(new[] { "134 [ ] 白蛋白", "151 [x] C反应蛋白", "152 [ ] 肌钙蛋白I" }, Rows(Tree));
         Click("IllnessPanel/TitlePanel/RecordButton");
         Assert.Equal(new[] { "111 血常规", "151 C反应蛋白", "161 腹部B超" }, Rows(list));
+
+        // An emptied search box keeps the list, and a scroll that binds a further row still works.
+        Click("AXReportPanel/TitlePanel/CloseButton");
+        At(Tree).Last().Go.GetComponent<InfinityList>().VisibleCount = 2;
+        AppHarness.Do("type SortAndSearchPanel/TopPanel/SearchBox 常规");
+        AppHarness.Do("type SortAndSearchPanel/TopPanel/SearchBox");
+        AppHarness.Do("scroll SortAndSearchPanel/Scroll View 0");
+        Assert.Equal(new[] { "110 [ ] 常规检查", "111 [x] 血常规", "112 [ ] 尿常规" }, Rows(Tree));
     }
 
     [Fact]
