@@ -184,9 +184,12 @@ public class DiagnosisView : Mediator
         diagnosisList = name;
 
         string tempName = name[0];
-        //如果主诊断为空则直接返回，不进行任何处理
+        // With no main diagnosis nothing is written, but the screen comes back and the search form
+        // closes, as after a pick.
         if (string.IsNullOrEmpty(tempName))
         {
+            ShowOrHide(true);
+            Facade.Instance.ExcuteToView(new INotifier("SortAndSearchView", "ShowOrHide", false, Name));
             return;
         }
 
@@ -224,7 +227,7 @@ public class DiagnosisView : Mediator
             temp.name = tempName;
         }
         //然后把添加按钮缩小，这样就能替换掉添加的表面上看起来的效果
-        MainContentPanel.GetChild(count).localScale = Vector3.zero;
+        MainButton.transform.localScale = Vector3.zero;
         //恢复面板的显示
         thisCan.alpha = 1;
         thisCan.blocksRaycasts = true;
@@ -255,10 +258,16 @@ public class DiagnosisView : Mediator
 
         int counts = idList.Count;
 
-        //如果计数为0那么直接返回不进行任何处理
-
+        // With no minor ids the old entries go, all but the add button (the last child), and the
+        // screen comes back and the search form closes, as after a pick.
         if (counts.Equals(0))
         {
+            for (int i = MinorContentPanel.childCount - 2; i >= 0; i--)
+            {
+                Object.Destroy(MinorContentPanel.GetChild(i).gameObject);
+            }
+            ShowOrHide(true);
+            Facade.Instance.ExcuteToView(new INotifier("SortAndSearchView", "ShowOrHide", false, Name));
             return;
         }
 
@@ -324,14 +333,15 @@ public class DiagnosisView : Mediator
             tableData.operation[i] = "=";
         }
         tableData.value = id.ToArray();
-        tableData.groupId = "name";
+        tableData.groupId = "id";
         tableData.andOR = " OR ";
         tableData.combined = true;
 
         var sqlGo = DataBaseProxy.GetInstance();
         var sql = sqlGo.SelectWhere(tableData.tableName, tableData.items, tableData.clo, tableData.operation, tableData.value, tableData.orderByItem, tableData.groupId, tableData.andOR, tableData.combined);
 
-        // Rows come back in name order, so each name is matched to its id, not to its position.
+        // Rows come back one per id, not in the order asked for, so each name is matched to its id,
+        // not to its position; two ids may share a name.
         Dictionary<string, string> idToName = new Dictionary<string, string>();
         while (sql.Read())
         {

@@ -220,6 +220,9 @@ public class ExaminationJobTests
         Click("SortAndSearchPanel/CheakButton");
         Assert.False(Seen("SortAndSearchPanel"));
         Assert.Equal(new[] { "201 急性阑尾炎" }, Rows("MainDiagnosisItem/Content"));
+        // SortAndSearchView's message for a main pick with the entry in place rewrites the entry.
+        Facade.Instance.ExcuteToView(new INotifier("DiagnosisView", "MainButtonInit", new List<string> { "201" }, "SortAndSearchView"));
+        Assert.Equal(new[] { "201 急性阑尾炎" }, Rows("MainDiagnosisItem/Content"));
 
         Click("MinorDiagnosisItem/Viewport/Content/AddButton");
         AppHarness.Do("type SortAndSearchPanel/TopPanel/SearchBox 急性");
@@ -233,6 +236,34 @@ public class ExaminationJobTests
         Assert.Equal(new[] { "221 急性心肌梗死", "AddButton" }, Rows("MinorDiagnosisItem/Viewport/Content"));
         Click("MainDiagnosisItem/Content/201/DeleteButton");
         Assert.Equal(new[] { "AddButton" }, Rows("MainDiagnosisItem/Content"));
+
+        // Confirmed with nothing picked: back to the diagnosis screen, the last minor gone.
+        Click("MinorDiagnosisItem/Viewport/Content/AddButton");
+        Pick("急性", "221");
+        Click("SortAndSearchPanel/CheakButton");
+        Assert.Equal(new[] { "AddButton" }, Rows("MinorDiagnosisItem/Viewport/Content"));
+        Click("MainDiagnosisItem/Content/AddButton");
+        Click("SortAndSearchPanel/CheakButton");
+        Assert.False(Seen("SortAndSearchPanel"));
+        Assert.Equal(new[] { "AddButton" }, Rows("MainDiagnosisItem/Content"));
+
+        // Two diagnoses of one name keep an entry each.
+        DataBaseProxy db = DataBaseProxy.GetInstance();
+        db.InsertInto("diag_3d_new_diagnosis", new[] { "205", "肠梗阻", "急腹症", "K56.7", "外科疾病", "1", "普通外科", "cgz" });
+        db.CloseSqlConnection();
+        try
+        {
+            Click("MinorDiagnosisItem/Viewport/Content/AddButton");
+            Pick("肠梗阻", "203", "205");
+            Click("SortAndSearchPanel/CheakButton");
+            Assert.Equal(new[] { "203 肠梗阻", "205 肠梗阻", "AddButton" }, Rows("MinorDiagnosisItem/Viewport/Content"));
+        }
+        finally
+        {
+            db = DataBaseProxy.GetInstance();
+            db.DeleteInfoByOR("diag_3d_new_diagnosis", new[] { "id" }, new[] { "205" });
+            db.CloseSqlConnection();
+        }
     }
 
     [Fact]
