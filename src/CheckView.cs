@@ -191,8 +191,10 @@ public class CheckView : Mediator
     /// </summary>
     private void ResetPanel()
     {
-        // Clears the neurological list before the panel shows again.
+        // Clears the neurological list before the panel shows again, and turns its toggle off so
+        // the list opens afresh when toggled on.
         infinitylist.clearRegion();
+        nervousButton.isOn = false;
         checkPanel.Find("LiftPanel/SelectPanel").GetComponent<Slider>().value = 0;
         // The slider's listener is not relied on here; calling Option(0) directly forces the front
         // view and a zero fill, which hides every part button.
