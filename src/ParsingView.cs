@@ -79,7 +79,7 @@ public class ParsingView : Mediator
     private void ShowOrHide(bool isShow)
     {
         // The download runs only on the first show; isInit is set when the response arrives, so
-        // showing again before then sends a second request and the list is filled twice.
+        // showing again before then sends a second request, whose answer initInfo skips.
         if (isShow&&!isInit)
         {
             DownloadParsing();
@@ -100,6 +100,10 @@ public class ParsingView : Mediator
 
     private void initInfo(WWW www, params object[] param)
     {
+        if (isInit)
+        {
+            return;
+        }
         // Set before parsing, so a malformed response still counts as loaded and is not fetched
         // again on the next show.
         isInit = true;
