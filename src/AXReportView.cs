@@ -76,8 +76,8 @@ public class AXReportView : Mediator
 
 	void RemovePanel()
 	{
-		// The static instance is not cleared here, so GetInstance would keep returning the
-		// destroyed component.
+		// The static instance is not cleared here: RemoveView destroys this component too, so
+		// instance then compares equal to null and GetInstance builds the view again.
 		Destroy(reportPanel.gameObject);
 		Facade.Instance.RemoveView(Name);
 	}
