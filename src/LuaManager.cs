@@ -76,7 +76,10 @@ public class LuaManager : Base
             yield return StartCoroutine(CopyFile(_path, AppConst.DataPath, "TempFile.txt"));
 
             DebugShow.Show("更新完成！");
-            CheckExtractResource();
+            if (!CheckLocalData() && needUpdate)
+            {
+                CheckUpdateLua();
+            }
         }
     }
 

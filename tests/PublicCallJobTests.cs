@@ -87,6 +87,12 @@ public class PublicCallJobTests
             Assert.Contains("存在损坏资源,正在修复···", DebugText.text);
             Assert.Equal("print('a')\n", File.ReadAllText(data + "/lua/a.txt"));
             Assert.Contains("太棒啦，资源全都完好无损", DebugText.text);
+
+            // a file the package lacks stays damaged: one extraction, not an endless round of them
+            File.Delete(pkg + "/assets/lua/a.txt");
+            File.WriteAllText(data + "/lua/a.txt", "damaged");
+            Extract();
+            Assert.Equal(2, DebugText.text.Split(new[] { "更新完成！" }, StringSplitOptions.None).Length);
         }
         finally
         {
