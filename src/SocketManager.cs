@@ -15,7 +15,6 @@ public class SocketManager : Base {
 
 
     private byte[] receiveBytes;//存储接受数据的字节变量
-    private byte[] sendBytes;
 
     private int index;
 /// <summary>
@@ -39,6 +38,7 @@ public void Connect(string _currIP=null) {
 			}
             else
             {
+                clientSocket.EndConnect(_ar);
                 index = 0;
                 StartReceiveMSG();
             }
@@ -59,16 +59,16 @@ public void Connect(string _currIP=null) {
     {
         _max = _max==0 ? 3 : _max;
         Close();
+        index += 1;
         if (index <= _max)
         {
-            Connect();
+            Connect(curIP);
         }
         else
         {
             GlobalMethods.Debug_LogError(string.Format("尝试重新链接次数已超过{0}次，与服务器链接已断开",_max));
             index = 0;
         }
-        index += 1;
     }
 
     /// <summary>
@@ -76,16 +76,19 @@ public void Connect(string _currIP=null) {
     /// </summary>
     void Close()
     {
-        if (!clientSocket.Connected)
+        if (clientSocket == null)
         {
             return;
         }
         if (receiveThread != null)
         {
-            receiveThread.Abort();
+            if (receiveThread != Thread.CurrentThread)
+            {
+                receiveThread.Abort();
+            }
             receiveThread = null;
         }
-        if (clientSocket != null && clientSocket.Connected)
+        if (clientSocket != null)
         {
             clientSocket.Close();
             clientSocket = null;
@@ -122,6 +125,7 @@ public void Connect(string _currIP=null) {
                 if (_receiveLength <= 0)
                 {
                     Reconnect();
+                    break;
                 }
                 GlobalMethods.Debug_LogError(Encoding.Default.GetString(receiveBytes, 0, _receiveLength));
             }
@@ -140,13 +144,12 @@ public void Connect(string _currIP=null) {
     /// <param name="_sendBytes"></param>
     public void StartSendMSG(byte[] _sendBytes)
     {
-        sendBytes =_sendBytes;
-        sendThread = new Thread(SendSocket);
+        sendThread = new Thread(() => SendSocket(_sendBytes));
         sendThread.Name = "SendThread";
         sendThread.IsBackground = true;
         sendThread.Start();
     }
-    private void SendSocket()
+    private void SendSocket(byte[] _sendBytes)
     {
         if (!clientSocket.Connected)
         {
@@ -156,7 +159,7 @@ public void Connect(string _currIP=null) {
         }
         try
         {
-            IAsyncResult _ar = clientSocket.BeginSend(sendBytes, 0, sendBytes.Length, 0, SendSuccess, clientSocket);
+            IAsyncResult _ar = clientSocket.BeginSend(_sendBytes, 0, _sendBytes.Length, 0, SendSuccess, clientSocket);
             bool _isSuccess = _ar.AsyncWaitHandle.WaitOne(5000, true);
             if (!_isSuccess)
             {
@@ -174,7 +177,10 @@ public void Connect(string _currIP=null) {
 
     private void ConnectSuccess(IAsyncResult _ar)
     {
-        GlobalMethods.Debug_LogError("强链接成功");
+        if (((Socket)_ar.AsyncState).Connected)
+        {
+            GlobalMethods.Debug_LogError("强链接成功");
+        }
     }
 
     private void ConnectOutTime()

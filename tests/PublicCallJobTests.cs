@@ -108,12 +108,20 @@ public class PublicCallJobTests
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         int oldPort = AppConst.SocketPort;
-        AppConst.SocketPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+        var closed = new TcpListener(IPAddress.Loopback, 0);
+        closed.Start();
+        AppConst.SocketPort = ((IPEndPoint)closed.LocalEndpoint).Port;
+        closed.Stop();
         try
         {
             using (var log = new LogCapture())
             {
                 var socket = Facade.Instance.GetManager<SocketManager>("SocketManager");
+                socket.Connect("127.0.0.1"); // refused
+                Assert.Contains("强链接失败", log.Text);
+                Assert.DoesNotContain("强链接成功", log.Text);
+
+                AppConst.SocketPort = ((IPEndPoint)listener.LocalEndpoint).Port;
                 socket.Connect("127.0.0.1");
                 using (TcpClient peer = listener.AcceptTcpClient())
                 {
@@ -124,11 +132,26 @@ public class PublicCallJobTests
                     Assert.True(WaitFor(() => log.Text.Contains("hello from the peer")), log.Text);
 
                     socket.StartSendMSG(Encoding.UTF8.GetBytes("ping"));
+                    socket.StartSendMSG(Encoding.UTF8.GetBytes("pong"));
                     var buf = new byte[16];
                     stream.ReadTimeout = 5000;
-                    int n = stream.Read(buf, 0, buf.Length);
-                    Assert.Equal("ping", Encoding.UTF8.GetString(buf, 0, n));
+                    int n = 0;
+                    while (n < 8) n += stream.Read(buf, n, buf.Length - n);
+                    Assert.Contains(Encoding.UTF8.GetString(buf, 0, n), new[] { "pingpong", "pongping" });
                     Assert.True(WaitFor(() => log.Text.Contains("发送消息成功")), log.Text);
+
+                    // the peer closes: the manager connects again, with one receiver
+                    var field = typeof(SocketManager).GetField("receiveThread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    var first = (System.Threading.Thread)field.GetValue(socket);
+                    peer.Close();
+                    Assert.True(WaitFor(() => listener.Pending()), log.Text);
+                    using (TcpClient again = listener.AcceptTcpClient())
+                    {
+                        Assert.True(WaitFor(() => !first.IsAlive), log.Text);
+                        byte[] more = Encoding.UTF8.GetBytes("hello again");
+                        again.GetStream().Write(more, 0, more.Length);
+                        Assert.True(WaitFor(() => log.Text.Contains("hello again")), log.Text);
+                    }
                 }
             }
         }
