@@ -51,7 +51,7 @@ public class BaseProxy<T> :Base where T : BaseModel, new()
             int _index = -1;
             for (int i = 0; i < modelList.Count; i++)
             {
-                if (modelList[i].Id.EndsWith(_t.Id))
+                if (modelList[i].Id.Equals(_t.Id))
                 {
                     _index = i;
                     break;
