@@ -92,7 +92,7 @@ public class View
         Mediator mediator = nameToMediator[_name];
         foreach (string meg in mediator.MsgList)
         {
-            if (msgToMediator[meg].Equals(mediator))
+            if (msgToMediator.ContainsKey(meg) && msgToMediator[meg].Equals(mediator))
             {
                 msgToMediator.Remove(meg);
             }
@@ -119,7 +119,7 @@ public class View
     /// <param name="_mediator"></param>
     public void UpdateMediator(Mediator _mediator)
     {
-        if (nameToMediator.ContainsKey(_mediator.name))
+        if (nameToMediator.ContainsKey(_mediator.Name))
         {
             foreach (string meg in _mediator.MsgList)
             {
@@ -132,7 +132,7 @@ public class View
                     msgToMediator.Add(meg, _mediator);
                 }
             }
-            nameToMediator[_mediator.name] = _mediator;
+            nameToMediator[_mediator.Name] = _mediator;
         }
         else
         {
