@@ -50,7 +50,7 @@ public class GameManager : Base {
         isLoading = true;
         string[] args = info.Split(new char[] { ',' });
         UserProfile userProfile = new UserProfile();
-        if (args.Length >1)
+        if (args.Length >2)
         {
             userProfile.token = args[0];
             userProfile.uid=args[1];

@@ -110,6 +110,10 @@ public class AppJobTests
         AppHarness.Start();
         Assert.Equal("转移性右下腹痛1天", TextAt("CasePanel/TitlePanel/InfoPanel/Text"));
         Assert.Contains(Since(mark), l => l.Contains("getOne?history_id=" + DefaultCase) && l.EndsWith("| Basic YOUR_CREDENTIALS"));
+
+        mark = AppHarness.Server.Log.Count;
+        AppHarness.Start("tok,uid"); // too short a profile: GameManager's own
+        Assert.Contains(Since(mark), l => l.Contains("departmentList") && l.EndsWith("| Basic YOUR_CREDENTIALS"));
     }
 
     [Fact]
