@@ -48,7 +48,8 @@ public class GlobalMethods
         }
         catch (Exception ex)
         {
-            return ex.Message;
+            Debug_LogError(ex.Message);
+            return null;
         }
     }
 
@@ -74,7 +75,8 @@ public class GlobalMethods
         }
         catch (Exception ex)
         {
-            return ex.Message;
+            Debug_LogError(ex.Message);
+            return null;
         }
     }
 
@@ -407,7 +409,7 @@ public class GlobalMethods
     /// <returns></returns>
     public static bool IsPhoneNum(string _phone)
     {
-        string pat = @"(13\d|14[57]|15[^4,\D]|17[678]|18\d)\d{8}|170[059]\d{7}";
+        string pat = @"^((13\d|14[57]|15[^4,\D]|17[678]|18\d)\d{8}|170[059]\d{7})$";
         return Regex.IsMatch(_phone, pat);
     }
     #endregion

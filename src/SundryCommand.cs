@@ -17,7 +17,7 @@ public class SundryCommand : ICommand
 	private bool IsPhoneNum(string _phone)
 	{
 		//验证电话格式的正则表达式
-		string pattern = @"(13\d|14[57]|15[^4,\D]|17[678]|18\d)\d{8}|170[059]\d{7}";
+		string pattern = @"^((13\d|14[57]|15[^4,\D]|17[678]|18\d)\d{8}|170[059]\d{7})$";
 		//利用正则格式匹配电话
 		return Regex.IsMatch(_phone, pattern);
 	}
@@ -103,8 +103,6 @@ public class SundryCommand : ICommand
         {
             //判断是不是手机号
             case "IsPhoneNum":
-                // The pattern is not anchored, so any string that contains a matching run returns
-                // true, for example "x13800000000y".
                 Facade.Instance.ExcuteToController(new INotifier(_inotifier.Sender, "IsPhoneNum", IsPhoneNum(_inotifier.Body.ToString()), "SundryCommand"));
                 break;
             //解码，带有Unicode的json串解码成汉语

@@ -78,10 +78,11 @@ public class CommandJobTests
         CatchCommand got = Catch();
         Send("SundryCommand", "IsPhoneNum", "13812345678");
         Send("SundryCommand", "IsPhoneNum", "12345");
+        Send("SundryCommand", "IsPhoneNum", "x13812345678y");
         Send("SundryCommand", "EncodeJsonStr", "{\"name\":\"\\u5f20\\u4e09\"}");
         Send("SundryCommand", "ToDBC", "ＡＢＣ１２３　ｘ");
         Send("SundryCommand", "IsConnectNet", null);
-        Assert.Equal(new object[] { true, false, "{\"name\":\"张三\"}", "ABC123 x" }, got.Got.Take(4).Select(n => n.Body));
+        Assert.Equal(new object[] { true, false, false, "{\"name\":\"张三\"}", "ABC123 x" }, got.Got.Take(5).Select(n => n.Body));
         Assert.Equal("IsConnectNet", got.Last.Name);
         Assert.IsType<bool>(got.Last.Body);
         Assert.All(got.Got, n => Assert.Equal("SundryCommand", n.Sender));
