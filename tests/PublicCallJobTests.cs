@@ -197,6 +197,10 @@ public class PublicCallJobTests
         Assert.True(list.HasModel("b", out found) && found == b);
         list.UpdateList(new ExampleModel { Id = "c" });
         Assert.Equal(new[] { "b", "c" }, list.GetModelList().Select(m => m.Id));
+        var ids = new ExampleProxy();
+        ids.InsertList(new ExampleModel { Id = "11" });
+        ids.UpdateList(new ExampleModel { Id = "1" });
+        Assert.Equal(new[] { "11", "1" }, ids.GetModelList().Select(m => m.Id));
     }
 
     [Fact]
@@ -310,10 +314,12 @@ public class PublicCallJobTests
 
         var view = new GameObject("Views").AddComponent<CatchView>();
         view.Messages.Add("TestMsg");
+        view.Messages.Add("TestMsg2");
         facade.RegisterView(view);
         facade.ExcuteToView(new INotifier("TestView", "ByName"));
         facade.ExcuteToView(new INotifier("TestMsg", "ByMessage"));
         Assert.Equal(new[] { "ByName", "ByMessage" }, view.Got.Select(n => n.Name));
+        View.GetInstance().RemoveMediatorByMsg("TestMsg2");
         facade.RemoveView("TestView");
         Host.Frame();
         Assert.True(view == null, "the removed view is destroyed");
@@ -322,6 +328,10 @@ public class PublicCallJobTests
         facade.ExcuteToView(new INotifier("TestMsg", "Lost"));
         facade.ExcuteToView(new INotifier("TestView", "Again"));
         Assert.Equal(new[] { "Again" }, again.Got.Select(n => n.Name));
+        var updated = new GameObject("Updated").AddComponent<CatchView>();
+        View.GetInstance().UpdateMediator(updated);
+        facade.ExcuteToView(new INotifier("TestView", "Update"));
+        Assert.Equal(new[] { "Update" }, updated.Got.Select(n => n.Name));
     }
 
     [Fact]
