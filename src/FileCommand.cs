@@ -194,12 +194,11 @@ public class FileCommand : ICommand
 			//创建文件
 			case "CreateFile":
 				JSONObject jsonObject = JSONObject.Parse(_inotifier.Body.ToString());
-				// With a "Path" key, Info is encoded with Encoding.Default, the platform code
-				// page, and the result is reported. Without it, the text overload writes UTF-8 and
-				// no reply is sent.
+				// With a "Path" key, Info is encoded as UTF-8, as LoadFile reads it, and the result
+				// is reported. Without it, the text overload writes UTF-8 and no reply is sent.
 				if (jsonObject.ContainsKey("Path"))
 				{
-					bool create = CreateFile(jsonObject.GetString("FileName"), Encoding.Default.GetBytes(jsonObject.GetString("Info")), jsonObject.GetString("Path"));
+					bool create = CreateFile(jsonObject.GetString("FileName"), Encoding.UTF8.GetBytes(jsonObject.GetString("Info")), jsonObject.GetString("Path"));
 					if (create)
 					{
 						Facade.Instance.ExcuteToController(new INotifier(_inotifier.Sender, "CreateFile", create, "FileCommand"));
