@@ -22,7 +22,11 @@ public class WarningView : Mediator
         {
             // Reuses an existing component so that a second WarningView is never added to the same
             // object.
-            instance = _go.GetComponent<WarningView>() ?? _go.AddComponent<WarningView>();
+            instance = _go.GetComponent<WarningView>();
+            if (instance == null)
+            {
+                instance = _go.AddComponent<WarningView>();
+            }
             instance.Initialize();
         }
         return instance;
