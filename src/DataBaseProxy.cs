@@ -19,6 +19,11 @@ public class DataBaseProxy
         {
             dataBase = new DataBaseProxy();
         }
+        //先关闭上一次打开的连接
+        if (dataBase.dbConnection != null)
+        {
+            dataBase.dbConnection.Close();
+        }
         //数据库文件位置
         dataBase.dbConnection = new SqliteConnection(AppConst.DatabasePath);
         //调用启动打开数据库的方法
@@ -71,6 +76,11 @@ public class DataBaseProxy
     /// <returns></returns>
     public SqliteDataReader ExecuteQuery(string _sqlQuery)
     {
+        if (reader != null)
+        {
+            reader.Dispose();
+        }
+        reader = null;
         //执行方法产生查询结果集
         dbCommand = dbConnection.CreateCommand();
         dbCommand.CommandText = _sqlQuery;
@@ -93,6 +103,11 @@ public class DataBaseProxy
     /// <returns></returns>
     private SqliteDataReader ExecuteQuery(string _sqlQuery, SqliteParameter[] _parameters)
     {
+        if (reader != null)
+        {
+            reader.Dispose();
+        }
+        reader = null;
         dbCommand = dbConnection.CreateCommand();
         dbCommand.CommandText = _sqlQuery;
         foreach (SqliteParameter parameter in _parameters)
@@ -154,6 +169,7 @@ public class DataBaseProxy
             {
                 tempInt = reader.GetInt32(0);
             }
+            reader.Close();
             if (tempInt > 0)
                 return true;
             else
@@ -242,6 +258,8 @@ public class DataBaseProxy
         catch (Exception ex)
         {
             GlobalMethods.Debug_LogError(ex.Message);
+            tra.Rollback();//回滚事务
+            throw;
         }
         if (com != null)
         {
@@ -473,7 +491,7 @@ public class DataBaseProxy
         }
         if (!string.IsNullOrEmpty(_orderByItem))
         {
-            query += " ORDER BY " + "CASE WHEN " + _orderByItem + " LIKE @value || '%' then '1'+" + _orderByItem + " else '2'+" + _orderByItem + " end ";
+            query += " ORDER BY " + "CASE WHEN " + _orderByItem + " LIKE @value || '%' then '1'||" + _orderByItem + " else '2'||" + _orderByItem + " end ";
         }
         return ExecuteQuery(query, new SqliteParameter[] { CreateParameter("@value", _value) });
     }

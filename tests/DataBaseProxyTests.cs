@@ -49,6 +49,7 @@ public class DataBaseProxyTests : IDisposable
         Assert.Equal(new[] { "-1" }, Versions("TiJianVersion"));
         Assert.Equal(new[] { "v7" }, Versions("ZhiLiaoVersion"));
         Assert.Empty(Versions("Other"));
+        Assert.Null(db.TableCount("Missing"));
     }
 
     void FillMedicines()
@@ -72,6 +73,16 @@ public class DataBaseProxyTests : IDisposable
             new[] { "is_lower" }, new[] { "=" }, new[] { "1" }, "parent_id", "parent_id", "OR ", true)));
         Assert.Equal(new[] { "" }, Column(db.SelectWhere("diag_3d_medicines", new[] { "drug_id" },
             new[] { "id" }, new[] { "=" }, new[] { "4" }, null)));
+    }
+
+    [Fact]
+    public void FailedHugeInsertRollsBackAndThrows()
+    {
+        db.CreateTable("t", new[] { "a", "b" }, new[] { "text", "text" });
+        Assert.Throws<IndexOutOfRangeException>(() => db.InsertIntoHuge2("t", new[] { "1$$x", "2" }));
+        db.InsertIntoHuge2("t", new[] { "3$$y" });
+        db.CloseSqlConnection();
+        Assert.Equal(new[] { "3" }, Column(DataBaseProxy.GetInstance().ReadFullTable("t", null)));
     }
 
     [Fact]
