@@ -58,8 +58,14 @@ public class UpdateLocalDatabase : MonoBehaviour
 		Facade.Instance.ExcuteToView(new INotifier("LoadingView", "Progressvalue", 0.2f, null));
 		string defaultVersion = "-1";
 		// Server versions and list URLs must be fetched before comparing; if that request fails,
-		// TableVersionDicStatic stays empty and the indexer lookups below throw.
+		// nothing can be compared, so the stored lists are kept and the menu opens.
 		yield return StartCoroutine(GetVersion());
+		if(TableVersionDicStatic.Count < 4)
+		{
+			Facade.Instance.ExcuteToView(new INotifier("LoadingView", "Close", null, null));
+			Facade.Instance.ExcuteToView(new INotifier("MenuView", "Open", null, null));
+			yield break;
+		}
 		// "-1" is the default until the stored version is read, so a list with no stored row
 		// always counts as changed.
 		TableVersionDic.Add("TiJianVersion", defaultVersion);
@@ -207,28 +213,40 @@ public class UpdateLocalDatabase : MonoBehaviour
 	/// <param name="_jobj"></param>
 	private void UpdateLocalTableHuge2(VersionType versiontype, JSONArray _jobj)
 	{
+		// A failed download parses to no array: the stored table and its version are kept.
+		if(_jobj == null)
+		{
+			return;
+		}
 		DataBaseProxy db = DataBaseProxy.GetInstance();  // 获取数据库数据
 
-		switch(versiontype)
+		try
 		{
-		case VersionType.TiJianVersion:
-			TiJianDataProcess(db, _jobj);
-			break;
-		case VersionType.FuZhuJianChaVersion:
-			FuJianDataProcess(db, _jobj);
-			break;
-		case VersionType.ZhiLiaoVersion:
-			ZhiliaoDataProcess(db, _jobj);
-			break;
-		case VersionType.ZhenDuanVersion:
-			ZhenduanDataProcess(db, _jobj);
-			break;
-		}
+			switch(versiontype)
+			{
+			case VersionType.TiJianVersion:
+				TiJianDataProcess(db, _jobj);
+				break;
+			case VersionType.FuZhuJianChaVersion:
+				FuJianDataProcess(db, _jobj);
+				break;
+			case VersionType.ZhiLiaoVersion:
+				ZhiliaoDataProcess(db, _jobj);
+				break;
+			case VersionType.ZhenDuanVersion:
+				ZhenduanDataProcess(db, _jobj);
+				break;
+			}
 
-		// The version row is updated only after the table is refilled, so a failure while
-		// refilling leaves the old version and the list is fetched again next time.
-		db.UpdateInto("VersionTable", new string[]{ "Version" }, 
-		              new string[]{ TableVersionDic[versiontype.ToString()] }, "Name", versiontype.ToString());
+			// The version row is updated only after the table is refilled, so a failure while
+			// refilling leaves the old version and the list is fetched again next time.
+			db.UpdateInto("VersionTable", new string[]{ "Version" }, 
+			              new string[]{ TableVersionDic[versiontype.ToString()] }, "Name", versiontype.ToString());
+		}
+		catch (Exception e)
+		{
+			GlobalMethods.Debug_LogError(e.Message);
+		}
 
 		db.CloseSqlConnection();
 

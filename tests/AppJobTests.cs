@@ -93,6 +93,34 @@ public class AppJobTests
         Assert.Contains(Since(mark), l => l.Contains("/api/other/v2/json"));
         Assert.DoesNotContain(Since(mark), l => l.Contains("/api/other/v2/list/"));
         Assert.True(Seen("CaseListPanel/MenuScroll View"));
+
+        // A list that fails to download keeps its rows and old version; a failed version request still ends at the menu.
+        using (var db = new SqliteConnection("Data Source=" + AppConst.DatabaseFilePath))
+        {
+            db.Open();
+            new SqliteCommand("UPDATE VersionTable SET Version = 'old' WHERE Name = 'TiJianVersion'", db).ExecuteNonQuery();
+        }
+        IWebProxy proxy = WebRequest.DefaultWebProxy;
+        try
+        {
+            WebRequest.DefaultWebProxy = new Unreachable("/api/other/v2/list/");
+            AppHarness.Start(Profile);
+            Assert.False(Seen("LoadingPanel"));
+            using (var db = new SqliteConnection("Data Source=" + AppConst.DatabaseFilePath))
+            {
+                db.Open();
+                Assert.Equal((long)Data["lists"]["physical"].Count(), (long)new SqliteCommand("SELECT COUNT(*) FROM diag_3d_new_physical_exam_normals", db).ExecuteScalar());
+                Assert.Equal("old", new SqliteCommand("SELECT Version FROM VersionTable WHERE Name = 'TiJianVersion'", db).ExecuteScalar());
+            }
+            WebRequest.DefaultWebProxy = new Unreachable("/api/other/v2/json");
+            AppHarness.Start(Profile);
+            Assert.False(Seen("LoadingPanel"));
+            Assert.True(Seen("CaseListPanel/MenuScroll View"));
+        }
+        finally
+        {
+            WebRequest.DefaultWebProxy = proxy;
+        }
     }
 
     [Fact]
