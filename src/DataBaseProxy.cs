@@ -491,7 +491,7 @@ public class DataBaseProxy
         }
         if (!string.IsNullOrEmpty(_orderByItem))
         {
-            query += " ORDER BY " + "CASE WHEN " + _orderByItem + " LIKE @value || '%' then '1'||" + _orderByItem + " else '2'||" + _orderByItem + " end ";
+            query += " ORDER BY " + "CASE WHEN " + _orderByItem + " LIKE @value || '%' then '1'+" + _orderByItem + " else '2'+" + _orderByItem + " end ";
         }
         return ExecuteQuery(query, new SqliteParameter[] { CreateParameter("@value", _value) });
     }
