@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using Mono.Data.Sqlite;
 using Xunit;
 
@@ -49,6 +50,7 @@ public class DataBaseProxyTests : IDisposable
         Assert.Equal(new[] { "-1" }, Versions("TiJianVersion"));
         Assert.Equal(new[] { "v7" }, Versions("ZhiLiaoVersion"));
         Assert.Empty(Versions("Other"));
+        Assert.Null(db.TableCount("Missing"));
     }
 
     void FillMedicines()
@@ -75,6 +77,16 @@ public class DataBaseProxyTests : IDisposable
     }
 
     [Fact]
+    public void FailedHugeInsertRollsBackAndThrows()
+    {
+        db.CreateTable("t", new[] { "a", "b" }, new[] { "text", "text" });
+        Assert.Throws<IndexOutOfRangeException>(() => db.InsertIntoHuge2("t", new[] { "1$$x", "2" }));
+        db.InsertIntoHuge2("t", new[] { "3$$y" });
+        db.CloseSqlConnection();
+        Assert.Equal(new[] { "3" }, Column(DataBaseProxy.GetInstance().ReadFullTable("t", null)));
+    }
+
+    [Fact]
     public void LikeSearchPutsPrefixMatchesFirst()
     {
         db.CreateTable("diag_3d_new_lab_exams", new[] { "id", "name" }, new[] { "text", "text" });
@@ -94,4 +106,15 @@ public class DataBaseProxyTests : IDisposable
         Assert.Equal(new[] { "2", "3", "4" }, Column(db.SelectWhere("diag_3d_medicines", new[] { "id" },
             new[] { "id" }, new[] { "!=" }, new[] { "" }, "id")));
     }
+}
+
+/// <summary>The server stand-in as proxy, except that URLs containing PART go to a closed port: those requests fail (AppJobTests.Job01).</summary>
+class Unreachable : IWebProxy
+{
+    readonly IWebProxy server = WebRequest.DefaultWebProxy;
+    readonly string part;
+    public Unreachable(string part) { this.part = part; }
+    public ICredentials Credentials { get; set; }
+    public Uri GetProxy(Uri uri) { return uri.AbsoluteUri.Contains(part) ? new Uri("http://127.0.0.1:1") : server.GetProxy(uri); }
+    public bool IsBypassed(Uri uri) { return false; }
 }
