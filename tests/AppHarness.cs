@@ -31,6 +31,8 @@ public static class AppHarness
         PersistentPath = Path.Combine(Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(PersistentPath);
         Environment.SetEnvironmentVariable("APP_PERSISTENT_PATH", PersistentPath);
+        // AppConst keeps the database's path from its first use, which may come before this.
+        AppConst.DatabaseFilePath = AppConst.DataPath + Path.GetFileName(AppConst.DatabaseFilePath);
     }
 
     /// <summary>A new start of the app, as a new process would have it: the registries and the
@@ -90,4 +92,15 @@ public static class AppHarness
 
     /// <summary>The server's request log since MARK.</summary>
     public static List<string> Since(int mark) { return Server.Log.Skip(mark).ToList(); }
+}
+
+/// <summary>The server stand-in as proxy, except that URLs containing PART go to a closed port: those requests fail (AppJobTests.Job01).</summary>
+class Unreachable : IWebProxy
+{
+    readonly IWebProxy server = WebRequest.DefaultWebProxy;
+    readonly string part;
+    public Unreachable(string part) { this.part = part; }
+    public ICredentials Credentials { get; set; }
+    public Uri GetProxy(Uri uri) { return uri.AbsoluteUri.Contains(part) ? new Uri("http://127.0.0.1:1") : server.GetProxy(uri); }
+    public bool IsBypassed(Uri uri) { return false; }
 }

@@ -57,8 +57,8 @@ public class AppJobTests
     [Fact]
     public void Job01_StartStoresTheFourListsThenMenu_SecondStartDownloadsNothing()
     {
-        if (File.Exists(AppConst.DatabaseFilePath)) File.Delete(AppConst.DatabaseFilePath);
         int mark = AppHarness.Server.Log.Count;
+        if (File.Exists(AppConst.DatabaseFilePath)) File.Delete(AppConst.DatabaseFilePath);
         AppHarness.Start(Profile);
 
         Assert.Equal(4, Since(mark).Count(l => l.Contains("/api/other/v2/list/")));

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using Mono.Data.Sqlite;
 using Xunit;
 
@@ -106,15 +105,4 @@ public class DataBaseProxyTests : IDisposable
         Assert.Equal(new[] { "2", "3", "4" }, Column(db.SelectWhere("diag_3d_medicines", new[] { "id" },
             new[] { "id" }, new[] { "!=" }, new[] { "" }, "id")));
     }
-}
-
-/// <summary>The server stand-in as proxy, except that URLs containing PART go to a closed port: those requests fail (AppJobTests.Job01).</summary>
-class Unreachable : IWebProxy
-{
-    readonly IWebProxy server = WebRequest.DefaultWebProxy;
-    readonly string part;
-    public Unreachable(string part) { this.part = part; }
-    public ICredentials Credentials { get; set; }
-    public Uri GetProxy(Uri uri) { return uri.AbsoluteUri.Contains(part) ? new Uri("http://127.0.0.1:1") : server.GetProxy(uri); }
-    public bool IsBypassed(Uri uri) { return false; }
 }
