@@ -22,7 +22,7 @@ public class DataBaseProxy
         //先关闭上一次打开的连接
         if (dataBase.dbConnection != null)
         {
-            dataBase.dbConnection.Close();
+            dataBase.CloseSqlConnection();
         }
         //数据库文件位置
         dataBase.dbConnection = new SqliteConnection(AppConst.DatabasePath);
