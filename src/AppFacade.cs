@@ -29,7 +29,7 @@ public class AppFacade : Facade
         }else{
             // With no database refresh, the loading screen is hidden and the menu opened directly.
             Facade.Instance.ExcuteToView(new INotifier(
-                "LoadingView", "ShowOrHide", (object)false, null));
+                "LoadingView", "ShowOrHide", false, null));
             Facade.Instance.ExcuteToView(new INotifier(
                 "MenuView", "Open", null, null));
         }

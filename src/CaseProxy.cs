@@ -63,8 +63,7 @@ public class CaseProxy : BaseProxy <Case>
 
     public Case InsertCase(JSONObject resultJson)
     {
-        Case tempModel = DataProcess(resultJson);
-        return tempModel;
+        return DataProcess(resultJson);
     }
 
 

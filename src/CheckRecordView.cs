@@ -14,8 +14,7 @@ public class CheckRecordView : Mediator
     {
         if (instance == null)
         {
-            // Only the first call may pass null in no other case; the creating call needs a
-            // GameObject.
+            // The creating call needs a GameObject; later calls may pass null.
             instance = _go.AddComponent<CheckRecordView>();
             instance.Initialize();
         }
@@ -25,9 +24,9 @@ public class CheckRecordView : Mediator
 
     private void Initialize()
     {
-        Transform PrefabReason = Resources.Load<Transform>("Prefabs/UI/Panel/CheckReportPanel");
+        Transform _prefab = Resources.Load<Transform>("Prefabs/UI/Panel/CheckReportPanel");
         checkResultItem = Resources.Load<Transform>("Prefabs/UI/Item/ChectResult_Item");
-        checkRecordPanel = Instantiate<Transform>(PrefabReason, GameManager.UIRoot, false);
+        checkRecordPanel = Instantiate<Transform>(_prefab, GameManager.UIRoot, false);
         thisCan = checkRecordPanel.GetComponent<CanvasGroup>();
         existList = new List<string>();
         content = checkRecordPanel.Find("ListPanel/ScrollRect/Content");

@@ -22,7 +22,7 @@ public class PoolManager:Base
 		{
 			return;
 		}
-		var poolProxy = this.gameObject.AddComponent<PoolProxy>() as PoolProxy;
+		var poolProxy = this.gameObject.AddComponent<PoolProxy>();
         GameObject obj;
         if (prefab != null)
         {

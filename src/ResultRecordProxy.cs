@@ -29,8 +29,7 @@ public class ResultRecordProxy : BaseProxy <ResultRecordModel>
 	
 	public ResultRecordModel InsertResultScore(JSONObject resultJson)
 	{
-		ResultRecordModel tempModel = DataProcess(resultJson);
-		return tempModel;
+		return DataProcess(resultJson);
 		
 	}
 }
