@@ -537,8 +537,7 @@ public class SortAndSearchView : Mediator {
     }
 
     private void dataFill() {
-        int _index = idList.Count;
-        infinitylist.SetData(_index, ListInit);
+        infinitylist.SetData(idList.Count, ListInit);
     }
 
     private Transform ListInit(int index) {
@@ -553,15 +552,13 @@ public class SortAndSearchView : Mediator {
             _toggle.group = null;
             switch (panelType) {
                 case AppConst.PanelType.LibraryCheck:
-                    bool _show = SelectedAXIdList.ContainsKey(nameShow);
-                    _toggle.isOn = _show;
+                    _toggle.isOn = SelectedAXIdList.ContainsKey(nameShow);
                     break;
                 case AppConst.PanelType.Diagnose:
                     diaOption(_id, _toggle);
                     break;
                 case AppConst.PanelType.Treatment:
-                    bool _exist = SelectedTreatmentIDList.Contains(_id);
-                    _toggle.isOn = _exist;
+                    _toggle.isOn = SelectedTreatmentIDList.Contains(_id);
                     break;
             }
             // The listener is added after isOn is set, so restoring the stored state does not fire
