@@ -337,9 +337,9 @@ public class SortAndSearchView : Mediator {
     private void TreatmentButtonProcess(Transform _go) {
         buttonName = _go.name;
         buttonShowName = _go.GetComponentInChildren<Text>().text; ;
-        int _index = MenuPanel.childCount;
+        int _childCount = MenuPanel.childCount;
         int i = 0;
-        for (; i < _index; i++) {
+        for (; i < _childCount; i++) {
             Transform _child = MenuPanel.GetChild(i);
             if (_child.name.Equals(_go.name)) {
                 break;
@@ -407,9 +407,9 @@ public class SortAndSearchView : Mediator {
         if (_go != null) {
             buttonName = _go.name;
             buttonShowName = _go.GetComponentInChildren<Text>().text; ;
-            int _index = MenuPanel.childCount;
+            int _childCount = MenuPanel.childCount;
             int i = 0;
-            for (; i < _index; i++) {
+            for (; i < _childCount; i++) {
                 Transform _child = MenuPanel.GetChild(i);
                 if (_child.name.Equals(_go.name)) {
                     break;
