@@ -495,7 +495,6 @@ public class SortAndSearchView : Mediator {
         // Split(':')[1] needs a ':' in the name; list ids are built as "id:slug" and the root menu
         // name is ":", whose part after the colon is empty and so falls to the last branch.
         string showType = _go.name.Split(':')[1];
-        int _index = showType.Length / 2;
         TableData data = new TableData();
         data.tableName = "diag_3d_new_lab_exams";
         data.items = new string[] { "id", "name", "slug", "is_leaf" };
