@@ -624,13 +624,13 @@ public class SortAndSearchView : Mediator {
         int childCount = MenuPanel.childCount;
         bool start = false;
         for (int i = 0; i < childCount; i++) {
-            GameObject gameObject = MenuPanel.GetChild(i).gameObject;
+            GameObject child = MenuPanel.GetChild(i).gameObject;
             if (!start) {
-                if (gameObject.name.Equals(menu.name))
+                if (child.name.Equals(menu.name))
                     start = true;
             }
             else
-                Destroy(gameObject);
+                Destroy(child);
         }
     }
 
