@@ -616,11 +616,11 @@ public class SortAndSearchView : Mediator {
         // one, so the bar ends at the chosen level.
         menu.GetComponent<Button>().onClick.AddListener(() => {
             menudelegate(menu);
-            MenuButtonInti(menu);
+            RemoveMenuButtonsAfter(menu);
         });
     }
 
-    private void MenuButtonInti(Transform menu) {
+    private void RemoveMenuButtonsAfter(Transform menu) {
         int childCount = MenuPanel.childCount;
         bool start = false;
         for (int i = 0; i < childCount; i++) {
