@@ -91,17 +91,17 @@ public class CheckView : Mediator
 
         LeftFillImage = checkPanel.Find("LiftPanel/Panel").GetComponent<Image>();
 
-        Transform tempTransform = LeftFillImage.transform;
+        Transform fillTransform = LeftFillImage.transform;
 
         // Child 0 of the fill image holds the title, and children 1 to 6 are the part buttons, so
         // the prefab's child order must match.
-        titleText = tempTransform.GetChild(0).GetComponentInChildren<Text>();
-        partButton[0] = tempTransform.GetChild(1).GetComponent<Button>();
-        partButton[1] = tempTransform.GetChild(2).GetComponent<Button>();
-        partButton[2] = tempTransform.GetChild(3).GetComponent<Button>();
-        partButton[3] = tempTransform.GetChild(4).GetComponent<Button>();
-        partButton[4] = tempTransform.GetChild(5).GetComponent<Button>();
-        partButton[5] = tempTransform.GetChild(6).GetComponent<Button>();
+        titleText = fillTransform.GetChild(0).GetComponentInChildren<Text>();
+        partButton[0] = fillTransform.GetChild(1).GetComponent<Button>();
+        partButton[1] = fillTransform.GetChild(2).GetComponent<Button>();
+        partButton[2] = fillTransform.GetChild(3).GetComponent<Button>();
+        partButton[3] = fillTransform.GetChild(4).GetComponent<Button>();
+        partButton[4] = fillTransform.GetChild(5).GetComponent<Button>();
+        partButton[5] = fillTransform.GetChild(6).GetComponent<Button>();
 
         foreach (var item in partButton)
         {
@@ -127,9 +127,9 @@ public class CheckView : Mediator
             });
         }
 
-        Transform tempTransform1 = checkPanel.Find("TopPanel/ButtonPanel");
+        Transform topButtonPanel = checkPanel.Find("TopPanel/ButtonPanel");
 
-        foreach (Transform item in tempTransform1)
+        foreach (Transform item in topButtonPanel)
         {
             item.GetComponent<Button>().onClick.AddListener(()=> {
                 // Top-bar buttons send their own name with the "$0" suffix and no region prefix,
