@@ -395,12 +395,12 @@ public class CheckView : Mediator
         tableData.groupId = string.Empty;
         tableData.andOR = "AND ";
         tableData.combined = false;
-        var sqlGo = DataBaseProxy.GetInstance();
-        var sql = sqlGo.SelectWhere(tableData.tableName, tableData.items, tableData.clo, tableData.operation, tableData.value, tableData.orderByItem, tableData.groupId, tableData.andOR, tableData.combined);
+        var dataBase = DataBaseProxy.GetInstance();
+        var reader = dataBase.SelectWhere(tableData.tableName, tableData.items, tableData.clo, tableData.operation, tableData.value, tableData.orderByItem, tableData.groupId, tableData.andOR, tableData.combined);
         // The reader is read to the end before the connection is closed, so these two calls must
         // stay in this order.
-        OptionInit(sql);
-        sqlGo.CloseSqlConnection();
+        OptionInit(reader);
+        dataBase.CloseSqlConnection();
 
     }
 
