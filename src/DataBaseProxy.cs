@@ -133,7 +133,7 @@ public class DataBaseProxy
     /// <returns></returns>
     private static SqliteParameter CreateParameter(string _name, string _value)
     {
-        return new SqliteParameter(_name, (object)(_value ?? string.Empty));
+        return new SqliteParameter(_name, _value ?? string.Empty);
     }
 
     /// <summary>
