@@ -164,13 +164,13 @@ public class DataBaseProxy
         try
         {
             reader = ExecuteQuery(query, new SqliteParameter[] { CreateParameter("@name", _tableName) });
-            int tempInt = 0;
+            int tableCount = 0;
             while (reader.Read())
             {
-                tempInt = reader.GetInt32(0);
+                tableCount = reader.GetInt32(0);
             }
             reader.Close();
-            if (tempInt > 0)
+            if (tableCount > 0)
                 return true;
             else
                 return false;
@@ -314,13 +314,13 @@ public class DataBaseProxy
     public SqliteDataReader DeleteInfoByOR(string _tablelName, string[] _cols, string[] _colsValues)
     {
         SqliteParameter[] parameters = new SqliteParameter[_colsValues.Length];
-        string qureyString = "DELETE FROM " + _tablelName + " WHERE " + _cols[0] + " = @d0";
+        string query = "DELETE FROM " + _tablelName + " WHERE " + _cols[0] + " = @d0";
         for (int i = 0; i < _colsValues.Length; i++)
         {
-            qureyString += " OR " + _cols[i] + " = @d" + i;
+            query += " OR " + _cols[i] + " = @d" + i;
             parameters[i] = CreateParameter("@d" + i, _colsValues[i]);
         }
-        return ExecuteQuery(qureyString, parameters);
+        return ExecuteQuery(query, parameters);
     }
 
     /// <summary>
@@ -333,13 +333,13 @@ public class DataBaseProxy
     public SqliteDataReader DeleteInfoByAND(string _tablelName, string[] _cols, string[] _colsValues)
     {
         SqliteParameter[] parameters = new SqliteParameter[_colsValues.Length];
-        string qureyString = "DELETE FROM " + _tablelName + " WHERE " + _cols[0] + " = @d0";
+        string query = "DELETE FROM " + _tablelName + " WHERE " + _cols[0] + " = @d0";
         for (int i = 0; i < _colsValues.Length; i++)
         {
-            qureyString += " AND " + _cols[i] + " = @d" + i;
+            query += " AND " + _cols[i] + " = @d" + i;
             parameters[i] = CreateParameter("@d" + i, _colsValues[i]);
         }
-        return ExecuteQuery(qureyString, parameters);
+        return ExecuteQuery(query, parameters);
     }
 
     /// <summary>
