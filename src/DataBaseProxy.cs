@@ -230,10 +230,10 @@ public class DataBaseProxy
         SqliteCommand com = new SqliteCommand(dbConnection);
         try
         {
-            string pa = @"\$\$";
+            string separator = @"\$\$";
             com.CommandText = "INSERT INTO " + _tableName + " VALUES (@0";//查询语句
-            string[] tempS = System.Text.RegularExpressions.Regex.Split(_values[0], pa, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            int valuesCount = tempS.Length;//类属个数
+            string[] firstRowFields = System.Text.RegularExpressions.Regex.Split(_values[0], separator, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            int valuesCount = firstRowFields.Length;//类属个数
 
             com.Parameters.Add(new SqliteParameter("@0", System.Data.DbType.String));
             //为Sql语句加参数化
@@ -246,7 +246,7 @@ public class DataBaseProxy
             //为参数赋值
             for (int j = 0; j < _values.Length; ++j)
             {
-                string[] values = System.Text.RegularExpressions.Regex.Split(_values[j], pa, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                string[] values = System.Text.RegularExpressions.Regex.Split(_values[j], separator, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 for (int i = 0; i < valuesCount; ++i)
                 {
                     com.Parameters["@" + i].Value = values[i];
