@@ -122,9 +122,7 @@ public class UpdateLocalDatabase : MonoBehaviour
 			WWW www = new WWW(TiJianListUrl);
 			yield return www;
 			// The response text is parsed with no status check.
-			JSONArray _jobj = JSONArray.Parse(www.text);
-
-			UpdateLocalTableHuge2(VersionType.TiJianVersion, _jobj);
+			UpdateLocalTableHuge2(VersionType.TiJianVersion, JSONArray.Parse(www.text));
 		}
 
 		Facade.Instance.ExcuteToView(new INotifier("LoadingView", "Progressvalue", 0.6f, null));
@@ -134,9 +132,7 @@ public class UpdateLocalDatabase : MonoBehaviour
 			TableVersionDic["FuZhuJianChaVersion"] = TableVersionDicStatic["FuZhuJianChaVersion"];
 			WWW www = new WWW(FuZhuJianChaListUrl);
 			yield return www;
-			JSONArray _jobj = JSONArray.Parse(www.text);
-
-			UpdateLocalTableHuge2(VersionType.FuZhuJianChaVersion, _jobj);
+			UpdateLocalTableHuge2(VersionType.FuZhuJianChaVersion, JSONArray.Parse(www.text));
 		}
 
 		Facade.Instance.ExcuteToView(new INotifier("LoadingView", "Progressvalue", 0.8f, null));
