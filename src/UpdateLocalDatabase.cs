@@ -89,8 +89,8 @@ public class UpdateLocalDatabase : MonoBehaviour
 
 		try
 		{
-			List<string> existlist = new List<string>(TableVersionDic.Keys);
-			foreach(string item in existlist)
+			List<string> versionNames = new List<string>(TableVersionDic.Keys);
+			foreach(string item in versionNames)
 			{
 				SqliteDataReader reader = db.SelectWhere("VersionTable", new string[]{ "Version"}, 
 				                                         new string[]{ "Name"}, new string[]{ "="}, 
