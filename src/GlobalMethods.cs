@@ -91,17 +91,17 @@ public class GlobalMethods
         try
         {
             FileStream sFile = new FileStream(_path, FileMode.Open, FileAccess.ReadWrite);
-            byte[] Inb = new byte[sFile.Length];
-            sFile.Read(Inb, 0, (int)sFile.Length);
+            byte[] fileContents = new byte[sFile.Length];
+            sFile.Read(fileContents, 0, (int)sFile.Length);
             int passwordbyte = 0;
-            for (long i = 0; i < Inb.Length; i++)
+            for (long i = 0; i < fileContents.Length; i++)
             {
                 if (passwordbyte >= _password.Length) passwordbyte = 0;
-                Inb[i] = (byte)(Inb[i] ^ _password[passwordbyte]);
+                fileContents[i] = (byte)(fileContents[i] ^ _password[passwordbyte]);
                 passwordbyte++;
             }
             sFile.Close();
-            return Inb;
+            return fileContents;
         }
         catch (System.Exception ex)
         {
