@@ -133,7 +133,7 @@ public class DataBaseProxy
     /// <returns></returns>
     private static SqliteParameter CreateParameter(string _name, string _value)
     {
-        return new SqliteParameter(_name, (object)(_value ?? string.Empty));
+        return new SqliteParameter(_name, _value ?? string.Empty);
     }
 
     /// <summary>
@@ -164,13 +164,13 @@ public class DataBaseProxy
         try
         {
             reader = ExecuteQuery(query, new SqliteParameter[] { CreateParameter("@name", _tableName) });
-            int tempInt = 0;
+            int tableCount = 0;
             while (reader.Read())
             {
-                tempInt = reader.GetInt32(0);
+                tableCount = reader.GetInt32(0);
             }
             reader.Close();
-            if (tempInt > 0)
+            if (tableCount > 0)
                 return true;
             else
                 return false;
@@ -230,10 +230,10 @@ public class DataBaseProxy
         SqliteCommand com = new SqliteCommand(dbConnection);
         try
         {
-            string pa = @"\$\$";
+            string separator = @"\$\$";
             com.CommandText = "INSERT INTO " + _tableName + " VALUES (@0";//查询语句
-            string[] tempS = System.Text.RegularExpressions.Regex.Split(_values[0], pa, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            int valuesCount = tempS.Length;//类属个数
+            string[] firstRowFields = System.Text.RegularExpressions.Regex.Split(_values[0], separator, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            int valuesCount = firstRowFields.Length;//类属个数
 
             com.Parameters.Add(new SqliteParameter("@0", System.Data.DbType.String));
             //为Sql语句加参数化
@@ -246,7 +246,7 @@ public class DataBaseProxy
             //为参数赋值
             for (int j = 0; j < _values.Length; ++j)
             {
-                string[] values = System.Text.RegularExpressions.Regex.Split(_values[j], pa, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                string[] values = System.Text.RegularExpressions.Regex.Split(_values[j], separator, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 for (int i = 0; i < valuesCount; ++i)
                 {
                     com.Parameters["@" + i].Value = values[i];
@@ -314,13 +314,13 @@ public class DataBaseProxy
     public SqliteDataReader DeleteInfoByOR(string _tablelName, string[] _cols, string[] _colsValues)
     {
         SqliteParameter[] parameters = new SqliteParameter[_colsValues.Length];
-        string qureyString = "DELETE FROM " + _tablelName + " WHERE " + _cols[0] + " = @d0";
+        string query = "DELETE FROM " + _tablelName + " WHERE " + _cols[0] + " = @d0";
         for (int i = 0; i < _colsValues.Length; i++)
         {
-            qureyString += " OR " + _cols[i] + " = @d" + i;
+            query += " OR " + _cols[i] + " = @d" + i;
             parameters[i] = CreateParameter("@d" + i, _colsValues[i]);
         }
-        return ExecuteQuery(qureyString, parameters);
+        return ExecuteQuery(query, parameters);
     }
 
     /// <summary>
@@ -333,13 +333,13 @@ public class DataBaseProxy
     public SqliteDataReader DeleteInfoByAND(string _tablelName, string[] _cols, string[] _colsValues)
     {
         SqliteParameter[] parameters = new SqliteParameter[_colsValues.Length];
-        string qureyString = "DELETE FROM " + _tablelName + " WHERE " + _cols[0] + " = @d0";
+        string query = "DELETE FROM " + _tablelName + " WHERE " + _cols[0] + " = @d0";
         for (int i = 0; i < _colsValues.Length; i++)
         {
-            qureyString += " AND " + _cols[i] + " = @d" + i;
+            query += " AND " + _cols[i] + " = @d" + i;
             parameters[i] = CreateParameter("@d" + i, _colsValues[i]);
         }
-        return ExecuteQuery(qureyString, parameters);
+        return ExecuteQuery(query, parameters);
     }
 
     /// <summary>

@@ -337,9 +337,9 @@ public class SortAndSearchView : Mediator {
     private void TreatmentButtonProcess(Transform _go) {
         buttonName = _go.name;
         buttonShowName = _go.GetComponentInChildren<Text>().text; ;
-        int _index = MenuPanel.childCount;
+        int _childCount = MenuPanel.childCount;
         int i = 0;
-        for (; i < _index; i++) {
+        for (; i < _childCount; i++) {
             Transform _child = MenuPanel.GetChild(i);
             if (_child.name.Equals(_go.name)) {
                 break;
@@ -407,9 +407,9 @@ public class SortAndSearchView : Mediator {
         if (_go != null) {
             buttonName = _go.name;
             buttonShowName = _go.GetComponentInChildren<Text>().text; ;
-            int _index = MenuPanel.childCount;
+            int _childCount = MenuPanel.childCount;
             int i = 0;
-            for (; i < _index; i++) {
+            for (; i < _childCount; i++) {
                 Transform _child = MenuPanel.GetChild(i);
                 if (_child.name.Equals(_go.name)) {
                     break;
@@ -495,7 +495,6 @@ public class SortAndSearchView : Mediator {
         // Split(':')[1] needs a ':' in the name; list ids are built as "id:slug" and the root menu
         // name is ":", whose part after the colon is empty and so falls to the last branch.
         string showType = _go.name.Split(':')[1];
-        int _index = showType.Length / 2;
         TableData data = new TableData();
         data.tableName = "diag_3d_new_lab_exams";
         data.items = new string[] { "id", "name", "slug", "is_leaf" };
@@ -537,8 +536,7 @@ public class SortAndSearchView : Mediator {
     }
 
     private void dataFill() {
-        int _index = idList.Count;
-        infinitylist.SetData(_index, ListInit);
+        infinitylist.SetData(idList.Count, ListInit);
     }
 
     private Transform ListInit(int index) {
@@ -553,15 +551,13 @@ public class SortAndSearchView : Mediator {
             _toggle.group = null;
             switch (panelType) {
                 case AppConst.PanelType.LibraryCheck:
-                    bool _show = SelectedAXIdList.ContainsKey(nameShow);
-                    _toggle.isOn = _show;
+                    _toggle.isOn = SelectedAXIdList.ContainsKey(nameShow);
                     break;
                 case AppConst.PanelType.Diagnose:
                     diaOption(_id, _toggle);
                     break;
                 case AppConst.PanelType.Treatment:
-                    bool _exist = SelectedTreatmentIDList.Contains(_id);
-                    _toggle.isOn = _exist;
+                    _toggle.isOn = SelectedTreatmentIDList.Contains(_id);
                     break;
             }
             // The listener is added after isOn is set, so restoring the stored state does not fire
@@ -620,21 +616,21 @@ public class SortAndSearchView : Mediator {
         // one, so the bar ends at the chosen level.
         menu.GetComponent<Button>().onClick.AddListener(() => {
             menudelegate(menu);
-            MenuButtonInti(menu);
+            RemoveMenuButtonsAfter(menu);
         });
     }
 
-    private void MenuButtonInti(Transform menu) {
+    private void RemoveMenuButtonsAfter(Transform menu) {
         int childCount = MenuPanel.childCount;
         bool start = false;
         for (int i = 0; i < childCount; i++) {
-            GameObject gameObject = MenuPanel.GetChild(i).gameObject;
+            GameObject child = MenuPanel.GetChild(i).gameObject;
             if (!start) {
-                if (gameObject.name.Equals(menu.name))
+                if (child.name.Equals(menu.name))
                     start = true;
             }
             else
-                Destroy(gameObject);
+                Destroy(child);
         }
     }
 

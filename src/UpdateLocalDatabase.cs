@@ -89,8 +89,8 @@ public class UpdateLocalDatabase : MonoBehaviour
 
 		try
 		{
-			List<string> existlist = new List<string>(TableVersionDic.Keys);
-			foreach(string item in existlist)
+			List<string> versionNames = new List<string>(TableVersionDic.Keys);
+			foreach(string item in versionNames)
 			{
 				SqliteDataReader reader = db.SelectWhere("VersionTable", new string[]{ "Version"}, 
 				                                         new string[]{ "Name"}, new string[]{ "="}, 
@@ -122,9 +122,7 @@ public class UpdateLocalDatabase : MonoBehaviour
 			WWW www = new WWW(TiJianListUrl);
 			yield return www;
 			// The response text is parsed with no status check.
-			JSONArray _jobj = JSONArray.Parse(www.text);
-
-			UpdateLocalTableHuge2(VersionType.TiJianVersion, _jobj);
+			UpdateLocalTableHuge2(VersionType.TiJianVersion, JSONArray.Parse(www.text));
 		}
 
 		Facade.Instance.ExcuteToView(new INotifier("LoadingView", "Progressvalue", 0.6f, null));
@@ -134,9 +132,7 @@ public class UpdateLocalDatabase : MonoBehaviour
 			TableVersionDic["FuZhuJianChaVersion"] = TableVersionDicStatic["FuZhuJianChaVersion"];
 			WWW www = new WWW(FuZhuJianChaListUrl);
 			yield return www;
-			JSONArray _jobj = JSONArray.Parse(www.text);
-
-			UpdateLocalTableHuge2(VersionType.FuZhuJianChaVersion, _jobj);
+			UpdateLocalTableHuge2(VersionType.FuZhuJianChaVersion, JSONArray.Parse(www.text));
 		}
 
 		Facade.Instance.ExcuteToView(new INotifier("LoadingView", "Progressvalue", 0.8f, null));
