@@ -63,9 +63,9 @@ public class DiagnosisView : Mediator
     /// </summary>
     private void Initialize()
     {
-        var _go = Resources.Load<Transform>("Prefabs/UI/Panel/DiagnosisPanel");
+        var panelPrefab = Resources.Load<Transform>("Prefabs/UI/Panel/DiagnosisPanel");
         diagnosisButtonItem = Resources.Load<Transform>("Prefabs/UI/Item/Diagnosis_Button");
-        diagnosisPanel = Object.Instantiate(_go, IllnessView.GetInstance().illnessPanel, false);
+        diagnosisPanel = Object.Instantiate(panelPrefab, IllnessView.GetInstance().illnessPanel, false);
         thisCan = diagnosisPanel.GetComponent<CanvasGroup>();
 
         MainContentPanel = diagnosisPanel.Find("MainDiagnosisItem/Content");
@@ -175,18 +175,18 @@ public class DiagnosisView : Mediator
     /// <summary>
     /// 主诊断的数据添加
     /// </summary>
-    /// <param name="name"></param>
-    private void MainButtonInit(List<string> name)
+    /// <param name="ids"></param>
+    private void MainButtonInit(List<string> ids)
     {
 
         // The list is kept by reference, and RemoveItem edits it in place. Index 0 is the main id,
         // where an empty string means there is none, and the minor ids start at index 1.
-        diagnosisList = name;
+        diagnosisList = ids;
 
-        string tempName = name[0];
+        string mainId = ids[0];
         // With no main diagnosis nothing is written, but the screen comes back and the search form
         // closes, as after a pick.
-        if (string.IsNullOrEmpty(tempName))
+        if (string.IsNullOrEmpty(mainId))
         {
             ShowOrHide(true);
             Facade.Instance.ExcuteToView(new INotifier("SortAndSearchView", "ShowOrHide", false, Name));
@@ -197,7 +197,7 @@ public class DiagnosisView : Mediator
         List<string> idList;
 
         idList = new List<string>();
-        idList.Add(tempName);
+        idList.Add(mainId);
         idList = getname(idList);
 
         // A count of 1 means only the add button is present, so a new entry is made; otherwise the
@@ -210,21 +210,21 @@ public class DiagnosisView : Mediator
         //只有添加按钮时子级数量等于1
         if (count.Equals(1))
         {
-            Transform temp = Object.Instantiate(diagnosisButtonItem, MainContentPanel, false);
+            Transform entry = Object.Instantiate(diagnosisButtonItem, MainContentPanel, false);
             // The entry goes before the add button, so the add button stays the last child.
-            temp.SetAsFirstSibling();
-            temp.GetComponentInChildren<Text>().text = idList[0];
-            temp.name = tempName;
-            temp.GetComponentInChildren<Button>().onClick.AddListener(()=> {
+            entry.SetAsFirstSibling();
+            entry.GetComponentInChildren<Text>().text = idList[0];
+            entry.name = mainId;
+            entry.GetComponentInChildren<Button>().onClick.AddListener(()=> {
 
-                RemoveItem(temp, true);
+                RemoveItem(entry, true);
             });
         }
         else
         {
-            Transform temp = MainContentPanel.GetChild(0);
-            temp.GetComponentInChildren<Text>().text = idList[0];
-            temp.name = tempName;
+            Transform entry = MainContentPanel.GetChild(0);
+            entry.GetComponentInChildren<Text>().text = idList[0];
+            entry.name = mainId;
         }
         //然后把添加按钮缩小，这样就能替换掉添加的表面上看起来的效果
         MainButton.transform.localScale = Vector3.zero;
@@ -238,10 +238,10 @@ public class DiagnosisView : Mediator
 
     }
 
-    private void MinorButtonInit(List<string> name)
+    private void MinorButtonInit(List<string> ids)
     {
 
-        diagnosisList = name;
+        diagnosisList = ids;
 
         //次诊断是可以往下增加的
         //传回来的数据为编号数据
@@ -250,9 +250,9 @@ public class DiagnosisView : Mediator
 
         List<string> idList = new List<string>();
         // Skips index 0, the main diagnosis, so only minor ids are shown here.
-        for (int i = 1; i < name.Count; i++)
+        for (int i = 1; i < ids.Count; i++)
         {
-            idList.Add(name[i]);
+            idList.Add(ids[i]);
         }
 
 
@@ -272,20 +272,20 @@ public class DiagnosisView : Mediator
         }
 
         //列表里面从id到name
-        List<string> temp = getname(idList);
+        List<string> names = getname(idList);
 
         #region 写数据
 
         //倒序清空缓存
         int max = MinorContentPanel.childCount;
         // The last child is the add button, which is kept; every child before it is destroyed.
-        Transform etail = MinorContentPanel.GetChild(--max);
+        Transform addButton = MinorContentPanel.GetChild(--max);
         for (int i = max - 1; i >= 0; i--)
         {
-            Transform temp1 = MinorContentPanel.GetChild(i);
+            Transform oldEntry = MinorContentPanel.GetChild(i);
             // Destroy takes effect at the end of the frame, so the new entries below are appended
             // while the old ones still exist; moving the add button last keeps it at the end.
-            Object.Destroy(temp1.gameObject);
+            Object.Destroy(oldEntry.gameObject);
         }
 
         //实例预制体，然后赋值
@@ -295,10 +295,10 @@ public class DiagnosisView : Mediator
             child.GetComponentInChildren<Button>().onClick.AddListener(()=> {
                 RemoveItem(child);
             });
-            child.GetComponentInChildren<Text>().text = temp[i];
+            child.GetComponentInChildren<Text>().text = names[i];
             child.name = idList[i];
         }
-        etail.SetAsLastSibling();
+        addButton.SetAsLastSibling();
         #endregion
 
         //恢复面板的显示
@@ -312,14 +312,14 @@ public class DiagnosisView : Mediator
     /// <summary>
     /// 通过获取编号查询数据库得到对应诊断的名称
     /// </summary>
-    /// <param name="id"></param>
+    /// <param name="ids"></param>
     /// <returns></returns>
-    private List<string> getname(List<string> id)
+    private List<string> getname(List<string> ids)
     {
-        List<string> name = new List<string>();
-        int count = id.Count;
+        List<string> names = new List<string>();
+        int count = ids.Count;
         // With no ids, an empty list is returned and no query runs.
-        if (count == 0) return name;
+        if (count == 0) return names;
 
         TableData tableData = new TableData();
         tableData.tableName = "diag_3d_new_diagnosis";
@@ -332,38 +332,38 @@ public class DiagnosisView : Mediator
             tableData.clo[i] = "id";
             tableData.operation[i] = "=";
         }
-        tableData.value = id.ToArray();
+        tableData.value = ids.ToArray();
         tableData.groupId = "id";
         tableData.andOR = " OR ";
         tableData.combined = true;
 
-        var sqlGo = DataBaseProxy.GetInstance();
-        var sql = sqlGo.SelectWhere(tableData.tableName, tableData.items, tableData.clo, tableData.operation, tableData.value, tableData.orderByItem, tableData.groupId, tableData.andOR, tableData.combined);
+        var dataBase = DataBaseProxy.GetInstance();
+        var reader = dataBase.SelectWhere(tableData.tableName, tableData.items, tableData.clo, tableData.operation, tableData.value, tableData.orderByItem, tableData.groupId, tableData.andOR, tableData.combined);
 
         // Rows come back one per id, not in the order asked for, so each name is matched to its id,
         // not to its position; two ids may share a name.
         Dictionary<string, string> idToName = new Dictionary<string, string>();
-        while (sql.Read())
+        while (reader.Read())
         {
-            idToName[sql.GetString(0)] = sql.GetString(1);
+            idToName[reader.GetString(0)] = reader.GetString(1);
         }
-        sqlGo.CloseSqlConnection();
-        foreach (string item in id)
+        dataBase.CloseSqlConnection();
+        foreach (string item in ids)
         {
-            name.Add(idToName[item]);
+            names.Add(idToName[item]);
         }
-        return name;
+        return names;
     }
 
     /// <summary>
     /// 移除条目响应方法
     /// </summary>
-    /// <param name="go"></param>
+    /// <param name="item"></param>
     /// <param name="main"></param>
-    private void RemoveItem(Transform go,bool main = false)
+    private void RemoveItem(Transform item,bool main = false)
     {
         //清掉存储
-        var name = go.name;
+        var id = item.name;
 
         if (main)
         {
@@ -378,11 +378,11 @@ public class DiagnosisView : Mediator
         else
         {
             // Removes only the first matching id, so a duplicate id would stay in the list.
-            diagnosisList.Remove(name);
+            diagnosisList.Remove(id);
         }
 
         //清掉UI
-        Object.Destroy(go.gameObject);
+        Object.Destroy(item.gameObject);
     }
 
     #endregion
