@@ -89,8 +89,8 @@ public class MenuView : Mediator
     private void Initialize()
     {
         #region UIandButton
-        Transform MenuMould = Resources.Load<Transform>("Prefabs/UI/Panel/CaseListPanel");
-        CaseListPanel = GameObject.Instantiate<Transform>(MenuMould, GameManager.UIRoot, false);
+        Transform panelPrefab = Resources.Load<Transform>("Prefabs/UI/Panel/CaseListPanel");
+        CaseListPanel = GameObject.Instantiate<Transform>(panelPrefab, GameManager.UIRoot, false);
         thisCan = CaseListPanel.GetComponent<CanvasGroup>();
 
         Button BackBtn = CaseListPanel.Find("TitlePanel/Button").GetComponent<Button>();
@@ -306,28 +306,28 @@ public class MenuView : Mediator
         go.name = caseID[index];
         // Backslashes and spaces are stripped from the complaint text before display.
         go.Find("Text").GetComponent<Text>().text = complaint[index].Replace("\\", string.Empty).Replace(" ", string.Empty);
-        var _nolist = go.GetComponentInChildren<ListObject>()._gameObject;
+        var badges = go.GetComponentInChildren<ListObject>()._gameObject;
   
-        var noDic = new Dictionary<string,GameObject>();
+        var badgeByName = new Dictionary<string,GameObject>();
         // Each pooled row is reused, so every badge is switched off first; the badge objects must
         // be named exactly is_hot, is_new, is_simple and is_recommend, or the lookups below throw.
-        for (int i = 0; i < _nolist.Count; i++)
+        for (int i = 0; i < badges.Count; i++)
         {
-            _nolist[i].SetActive(false);
-            noDic.Add(_nolist[i].name,_nolist[i]);
+            badges[i].SetActive(false);
+            badgeByName.Add(badges[i].name,badges[i]);
 
         }
 
-        noDic["is_hot"].SetActive(is_hot[index] == 1);
-        noDic["is_new"].SetActive(is_new[index] == 1);
-        noDic["is_simple"].SetActive(is_simple[index] == 1);
-        noDic["is_recommend"].SetActive(is_recommend[index] == 1);
+        badgeByName["is_hot"].SetActive(is_hot[index] == 1);
+        badgeByName["is_new"].SetActive(is_new[index] == 1);
+        badgeByName["is_simple"].SetActive(is_simple[index] == 1);
+        badgeByName["is_recommend"].SetActive(is_recommend[index] == 1);
 
 
-        Button sunmaryBtn = go.GetComponentInChildren<Button>();
+        Button summaryButton = go.GetComponentInChildren<Button>();
         // Rows come from the pool, so old click listeners are removed before the new one is added.
-        sunmaryBtn.onClick.RemoveAllListeners();
-        sunmaryBtn.onClick.AddListener(() =>
+        summaryButton.onClick.RemoveAllListeners();
+        summaryButton.onClick.AddListener(() =>
         {
           
             Facade.Instance.ExcuteToView(new INotifier("CaseView", "Open", go.name, Name));
