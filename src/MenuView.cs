@@ -180,7 +180,7 @@ public class MenuView : Mediator
         {
             string department_id = jsonArr[i].Obj.GetString("department_id");
             string department_name = jsonArr[i].Obj.GetString("name");
-            Transform department = GameObject.Instantiate(MenuButtonPerfab) as Transform;
+            Transform department = GameObject.Instantiate(MenuButtonPerfab);
             department.localScale = Vector3.one;
             department.SetParent(menuParent, false);
             // The button's name stores the department id; CaseListIE reads it back to build the
