@@ -139,9 +139,9 @@ public class CaseView : Mediator
         }
     }
 
-    private void InfoOperate(bool check)
+    private void InfoOperate(bool isShow)
     {
-        if (check)
+        if (isShow)
         {
             caseText.alpha = 1;
         }
@@ -149,10 +149,10 @@ public class CaseView : Mediator
         {
             caseText.alpha = 0;
         }
-        caseText.blocksRaycasts = check;
+        caseText.blocksRaycasts = isShow;
     }
 
-    private void CommentOperate(bool check)
+    private void CommentOperate(bool isShow)
     {
         // Comments are downloaded once per open, on the first switch in either direction. This
         // needs GlobalInformation.cur_Case, so it can only run after initCaseInfo has stored the
@@ -162,7 +162,7 @@ public class CaseView : Mediator
             isGetComment = true;
             CommentDownload(GlobalInformation.cur_Case.Id);
         }
-        if (check)
+        if (isShow)
         {
             commentPanel.alpha = 1;
         }
@@ -170,7 +170,7 @@ public class CaseView : Mediator
         {
             commentPanel.alpha = 0;
         }
-        commentPanel.blocksRaycasts = check;
+        commentPanel.blocksRaycasts = isShow;
     }
 
     #endregion 模块私有方法
@@ -230,11 +230,11 @@ public class CaseView : Mediator
 
     private void CaseProcess(Case _case)
     {
-        RectTransform Content = CasePanel.Find("TitlePanel/InfoPanel/Text") as RectTransform;
+        RectTransform complaintText = CasePanel.Find("TitlePanel/InfoPanel/Text") as RectTransform;
         // The complaint text is 300 units narrower than the panel. For example, a 1080-wide panel
         // gives a 780-wide text.
-        Content.sizeDelta = new Vector2((CasePanel as RectTransform).rect.width - 300, Content.sizeDelta.y);
-        Content.GetComponent<Text>().text = _case.complaint;
+        complaintText.sizeDelta = new Vector2((CasePanel as RectTransform).rect.width - 300, complaintText.sizeDelta.y);
+        complaintText.GetComponent<Text>().text = _case.complaint;
         CasePanel.Find("TitlePanel/StarPanel").GetComponent<Slider>().value = _case.star;
         // The server sends literal backslash-r-backslash-n sequences, which are turned into real
         // line breaks. The leading newline adds a blank line above the summary.
