@@ -215,10 +215,10 @@ public class ReportResultView : Mediator
                     break;
                 case "text":
                     titleText.text = _JSONObject[id].Obj.GetString("name");
-                    Transform temp= UnityEngine.Object.Instantiate<Transform>(resultTextItem, content, false);
+                    Transform textItem= UnityEngine.Object.Instantiate<Transform>(resultTextItem, content, false);
                     // The literal "<n>" marker in the text is turned into line breaks after spaces
                     // are removed.
-                    temp.GetComponent<Text>().text = "\n" + _JSONObject[id].Obj.GetValue("value").ToString().Replace("\\", string.Empty).Replace(" ", string.Empty).Replace("<n>","\n");
+                    textItem.GetComponent<Text>().text = "\n" + _JSONObject[id].Obj.GetValue("value").ToString().Replace("\\", string.Empty).Replace(" ", string.Empty).Replace("<n>","\n");
                     break;
                 default:
                     break;
@@ -232,23 +232,23 @@ public class ReportResultView : Mediator
     /// </summary>
     private void TextFill(string number,string name=null, string result = null, string unit = null, string range = null)
     {
-        Transform temp = UnityEngine.Object.Instantiate<Transform>(resultListItem, content, false);
-        temp.Find("Number").GetComponent<Text>().text = number;
+        Transform row = UnityEngine.Object.Instantiate<Transform>(resultListItem, content, false);
+        row.Find("Number").GetComponent<Text>().text = number;
         if (name != null)
         {
-            temp.transform.Find("Name/Text").GetComponent<Text>().text = name;
+            row.transform.Find("Name/Text").GetComponent<Text>().text = name;
         }
         if (result != null)
         {
-            temp.transform.Find("Result").GetComponent<Text>().text = result;
+            row.transform.Find("Result").GetComponent<Text>().text = result;
         } 
         if (unit != null)
         {
-            temp.transform.Find("Unit/Text").GetComponent<Text>().text = unit;
+            row.transform.Find("Unit/Text").GetComponent<Text>().text = unit;
         }
         if (range != null)
         {
-            temp.transform.Find("Range").GetComponent<Text>().text = range;
+            row.transform.Find("Range").GetComponent<Text>().text = range;
         }
     }
 
