@@ -195,8 +195,8 @@ public class ShareCommand : ICommand
     // A missing header or an unparsable body throws, and the exception message is shown instead.
     try
     {
-      string success = _www.responseHeaders["SERVER-RESPONSE-CODE"].ToString();
-      if (success == "200")
+      string responseCode = _www.responseHeaders["SERVER-RESPONSE-CODE"].ToString();
+      if (responseCode == "200")
       {
         WindowInfo windowInfo = new WindowInfo("分享成功", null, null);
         Facade.Instance.ExcuteToView(new INotifier("WarningView", "ShowWarningView", windowInfo));
