@@ -54,13 +54,13 @@ public class LuaManager : Base
                 }
             }
 
-            foreach (string _name in _inFilesName)
+            foreach (string _line in _inFilesName)
             {
-                if (string.IsNullOrEmpty(_name))
+                if (string.IsNullOrEmpty(_line))
                 {
                     continue;
                 }
-                string _key = _name.Split('|')[0];
+                string _key = _line.Split('|')[0];
                 if (!IsInsideFolder(AppConst.DataPath, _key))
                 {
                     GlobalMethods.Debug_LogError(_key + "不在数据目录内");
@@ -128,8 +128,8 @@ public class LuaManager : Base
         if (GlobalMethods.FileExists(_fileName))
         {
             DebugShow.Show("资源已释放" + Environment.NewLine + "正在检测是否存在损坏资源···");
-            string[] _file = GlobalMethods.ReadLines(_fileName);
-            foreach (var t in _file)
+            string[] _lines = GlobalMethods.ReadLines(_fileName);
+            foreach (var t in _lines)
             {
                 string _name = t.Split('|')[0];
                 if (!IsInsideFolder(AppConst.DataPath, _name)) continue;// 数据目录外的文件已在释放时跳过，不检查
@@ -156,16 +156,16 @@ public class LuaManager : Base
         return _needRelease;
     }
 
-	IEnumerator CopyFile(string _inFile, string _outFile, string _fileName)
+	IEnumerator CopyFile(string _inFolder, string _outFolder, string _fileName)
 	{
 	    DebugShow.Show("正在释放" + _fileName);
-		if (Application.platform == RuntimePlatform.Android||_inFile.Contains("http"))
+		if (Application.platform == RuntimePlatform.Android||_inFolder.Contains("http"))
 		{
-			WWW _www = new WWW(_inFile + _fileName);
+			WWW _www = new WWW(_inFolder + _fileName);
 			yield return _www;
             if (_www.isDone && _www.error == null)
             {
-				saveSucceed=GlobalMethods.CreateFile(_outFile+_fileName,_www.bytes,_outFile);
+				saveSucceed=GlobalMethods.CreateFile(_outFolder+_fileName,_www.bytes,_outFolder);
             }
             else
             {
@@ -175,7 +175,7 @@ public class LuaManager : Base
 		}
 		else 
 		{
-            saveSucceed = GlobalMethods.CopyFile(_inFile + _fileName, _outFile + _fileName, true);
+            saveSucceed = GlobalMethods.CopyFile(_inFolder + _fileName, _outFolder + _fileName, true);
 		}
         yield return new WaitForEndOfFrame();
         if (saveSucceed)
@@ -217,7 +217,7 @@ public class LuaManager : Base
         if (_www.error == null)
         {
             string _path = AppConst.DataPath + _fileName;
-            bool flag = false;
+            bool _needUpdate = false;
             if (string.IsNullOrEmpty(_www.text))
             {
                 GlobalMethods.Debug_LogError(_fileName+"文件为空");
@@ -226,11 +226,11 @@ public class LuaManager : Base
             {
                 if (!GlobalMethods.md5(_www.text).Equals(GlobalMethods.md5file(_path)))
                 {
-                    flag = true;// 需要修改
+                    _needUpdate = true;// 需要修改
                 }
             }
-            DebugShow.Show("检测结束，"+(flag?"准备更新":"已为最新版"));
-            _act(flag);
+            DebugShow.Show("检测结束，"+(_needUpdate?"准备更新":"已为最新版"));
+            _act(_needUpdate);
         }
         else
         {
