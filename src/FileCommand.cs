@@ -85,21 +85,21 @@ public class FileCommand : ICommand
 	/// </summary>
 	string LoadFile(string _path)
 	{
-		StreamReader strR = null;
+		StreamReader reader = null;
 		try
 		{
 			// Only opening is guarded. A missing or unreadable file gives null to the sender
 			// instead of an exception.
-			strR = File.OpenText(_path);
+			reader = File.OpenText(_path);
 		}
 		catch
 		{
 			return null;
 		}
-		string str = strR.ReadToEnd();
-		strR.Close();
-		strR.Dispose();
-		return str;
+		string text = reader.ReadToEnd();
+		reader.Close();
+		reader.Dispose();
+		return text;
 	}
 
 	/// <summary>
