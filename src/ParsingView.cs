@@ -54,13 +54,13 @@ public class ParsingView : Mediator
 
     private void Initialize()
     {
-        Transform go = Resources.Load<Transform>("Prefabs/UI/Panel/ParsingPanel");
+        Transform panelPrefab = Resources.Load<Transform>("Prefabs/UI/Panel/ParsingPanel");
 
         resultItem = Resources.Load<Transform>("Prefabs/UI/Item/resultItem");
         reportItembutton = Resources.Load<Transform>("Prefabs/UI/Item/ReportItem_Button");
         // The panel is parented under the result screen's panel, so ResultALLView is created first
         // if it does not exist yet.
-        parsingPanel = Object.Instantiate(go, ResultALLView.GetInstance(null).resultAllPanel, false);
+        parsingPanel = Object.Instantiate(panelPrefab, ResultALLView.GetInstance(null).resultAllPanel, false);
         thisCan = parsingPanel.GetComponent<CanvasGroup>();
         content = parsingPanel.Find("Scroll View/Viewport/Content");
     }
@@ -118,14 +118,14 @@ public class ParsingView : Mediator
         //身体检查
         try
         {
-            JSONArray jarry = resultJson.GetArray("physical");
+            JSONArray jsonArray = resultJson.GetArray("physical");
             // The section header is added only when the array has entries; an empty section leaves
             // no header.
-            if (jarry.Length>0)
+            if (jsonArray.Length>0)
             {
                 Object.Instantiate(resultItem, content, false).GetComponent<ResultItemOption>().Option(0,"体检");
             }
-            foreach (var item in jarry)
+            foreach (var item in jsonArray)
             {
                 string examName = item.Obj.GetString("name");
                 string id = item.Obj.GetString("slug");
@@ -153,12 +153,12 @@ public class ParsingView : Mediator
         //实验室数据
         try
         {
-            JSONArray jarry = resultJson.GetArray("lab_exam");
-            if (jarry.Length > 0)
+            JSONArray jsonArray = resultJson.GetArray("lab_exam");
+            if (jsonArray.Length > 0)
             {
                 Object.Instantiate(resultItem, content, false).GetComponent<ResultItemOption>().Option(1,"辅检");
             }
-            foreach (var item in jarry)
+            foreach (var item in jsonArray)
             {
                 string id = item.Obj.GetString("id");
                 action = delegate
@@ -178,12 +178,12 @@ public class ParsingView : Mediator
             // Diagnosis and treatment rows get no click handler, because LogInfoHandle skips null
             // actions.
             action = null;
-            JSONArray jarry = resultJson.GetArray("diagnosis");
-            if (jarry.Length > 0)
+            JSONArray jsonArray = resultJson.GetArray("diagnosis");
+            if (jsonArray.Length > 0)
             {
                 Object.Instantiate(resultItem, content, false).GetComponent<ResultItemOption>().Option(2,"诊断");
             }
-            foreach (var item in jarry)
+            foreach (var item in jsonArray)
             {
                 LogInfoHandle(item.Obj.GetString("id"), item.Obj.GetString("name"), 10, action);
             }
@@ -196,12 +196,12 @@ public class ParsingView : Mediator
         try
         {
             action = null;
-            JSONArray jarry = resultJson.GetArray("treatment");
-            if (jarry.Length > 0)
+            JSONArray jsonArray = resultJson.GetArray("treatment");
+            if (jsonArray.Length > 0)
             {
                 Object.Instantiate(resultItem, content, false).GetComponent<ResultItemOption>().Option(3, "治疗");
             }
-            foreach (var item in jarry)
+            foreach (var item in jsonArray)
             {
                 LogInfoHandle(item.Obj.GetString("id"), item.Obj.GetString("name"), 10, action);
             }
@@ -218,16 +218,16 @@ public class ParsingView : Mediator
     /// </summary>
     private void LogInfoHandle(string exam_id, string exam_name, int _length, UnityEngine.Events.UnityAction _action)
     {
-        Transform temp;
-        string _exam_name=exam_name;
+        Transform item;
+        string shownName=exam_name;
         if (exam_name.Length>_length)
         {
-            _exam_name = exam_name.Substring(0, _length) + "...";
+            shownName = exam_name.Substring(0, _length) + "...";
         }
-        temp = Object.Instantiate(reportItembutton, content, false);
-        Button button = temp.GetComponentInChildren<Button>();
+        item = Object.Instantiate(reportItembutton, content, false);
+        Button button = item.GetComponentInChildren<Button>();
         button.name = exam_id;
-        button.GetComponentInChildren<Text>().text = _exam_name;
+        button.GetComponentInChildren<Text>().text = shownName;
         if (_action != null)
             button.onClick.AddListener(_action);
     }
