@@ -32,8 +32,7 @@ public class SearchView : Mediator
     {
         get
         {
-            List<string> msgList = new List<string>();
-            return msgList;
+            return new List<string>();
         }
     }
 
