@@ -76,19 +76,19 @@ public class ConditionView : Mediator
     /// </summary>
     private void Initialize()
     {
-        var _go = Resources.Load<Transform>("Prefabs/UI/Panel/ConditionPanel");
-        conditionPanel = Object.Instantiate(_go, IllnessView.GetInstance().illnessPanel, false);
+        var prefab = Resources.Load<Transform>("Prefabs/UI/Panel/ConditionPanel");
+        conditionPanel = Object.Instantiate(prefab, IllnessView.GetInstance().illnessPanel, false);
         thisCan = conditionPanel.GetComponent<CanvasGroup>();
         content = conditionPanel.Find("Viewport/Content");
 
         agePanel = content.Find("JBXXPanel/Panel/Text (1)").GetComponent<Text>();
 
-        Transform temp = content.Find("JBXXPanel/InfoPanel");
+        Transform infoPanel = content.Find("JBXXPanel/InfoPanel");
 
-        temperaturePanel = temp.Find("LeftTPanel/Text (1)").GetComponent<Text>();
-        bloodPanel = temp.Find("RightTPanel/Text (1)").GetComponent<Text>();
-        breathPanel = temp.Find("LeftBPanel/Text (1)").GetComponent<Text>();
-        heartPanel = temp.Find("RightBPanel/Text (1)").GetComponent<Text>();
+        temperaturePanel = infoPanel.Find("LeftTPanel/Text (1)").GetComponent<Text>();
+        bloodPanel = infoPanel.Find("RightTPanel/Text (1)").GetComponent<Text>();
+        breathPanel = infoPanel.Find("LeftBPanel/Text (1)").GetComponent<Text>();
+        heartPanel = infoPanel.Find("RightBPanel/Text (1)").GetComponent<Text>();
 
         lins = content.Find("ZSPanel");
 
@@ -156,52 +156,52 @@ public class ConditionView : Mediator
     private void ResetPanel()
     {
         // Reads the panel's current layout width to size the section backgrounds.
-        float temp = (conditionPanel as RectTransform).rect.width;
+        float panelWidth = (conditionPanel as RectTransform).rect.width;
 
         // At any width other than 1080, each section's background panel is set to the panel width
         // at a fixed height of 80.
-        if (!temp.Equals(1080))
+        if (!panelWidth.Equals(1080))
         {
-            (content.Find("ZSPanel/Panel")as RectTransform).sizeDelta = new Vector2(temp, 80);
-            (content.Find("XDSPanel/Panel")as RectTransform).sizeDelta = new Vector2(temp, 80);
-            (content.Find("JWSPanel/Panel")as RectTransform).sizeDelta = new Vector2(temp, 80);
-            (content.Find("GRSPanel/Panel")as RectTransform).sizeDelta = new Vector2(temp, 80);
-            (content.Find("HYSPanel/Panel")as RectTransform).sizeDelta = new Vector2(temp, 80);
-            (content.Find("YJJSYSPanel/Panel")as RectTransform).sizeDelta = new Vector2(temp, 80);
-            (content.Find("JZSPanel/Panel")as RectTransform).sizeDelta = new Vector2(temp, 80);
+            (content.Find("ZSPanel/Panel")as RectTransform).sizeDelta = new Vector2(panelWidth, 80);
+            (content.Find("XDSPanel/Panel")as RectTransform).sizeDelta = new Vector2(panelWidth, 80);
+            (content.Find("JWSPanel/Panel")as RectTransform).sizeDelta = new Vector2(panelWidth, 80);
+            (content.Find("GRSPanel/Panel")as RectTransform).sizeDelta = new Vector2(panelWidth, 80);
+            (content.Find("HYSPanel/Panel")as RectTransform).sizeDelta = new Vector2(panelWidth, 80);
+            (content.Find("YJJSYSPanel/Panel")as RectTransform).sizeDelta = new Vector2(panelWidth, 80);
+            (content.Find("JZSPanel/Panel")as RectTransform).sizeDelta = new Vector2(panelWidth, 80);
         }
 
-        Case tempCase = GlobalInformation.cur_Case;
+        Case curCase = GlobalInformation.cur_Case;
 
         // Rich-text size tags draw the units smaller than the values.
-        agePanel.text = tempCase.sex + "    " + tempCase.age + "<size=20>周岁</size>";
+        agePanel.text = curCase.sex + "    " + curCase.age + "<size=20>周岁</size>";
 
-        temperaturePanel.text = tempCase.temperature + "<size=30>°C</size>";
-        bloodPanel.text = tempCase.blood + "<size=30>mmHg</size>";
-        breathPanel.text = tempCase.respiratory_rate + "<size=25>次/分</size>";
-        heartPanel.text = tempCase.heartrate + "<size=25>次/分</size>";
+        temperaturePanel.text = curCase.temperature + "<size=30>°C</size>";
+        bloodPanel.text = curCase.blood + "<size=30>mmHg</size>";
+        breathPanel.text = curCase.respiratory_rate + "<size=25>次/分</size>";
+        heartPanel.text = curCase.heartrate + "<size=25>次/分</size>";
 
 
         //主诉
-        zsPanel.text = tempCase.complaint;
+        zsPanel.text = curCase.complaint;
 
         //现代史
-        xdsPanel.text = tempCase.present_illness;
+        xdsPanel.text = curCase.present_illness;
 
         //既往史
-        jwsPanel.text = tempCase.past_illness;
+        jwsPanel.text = curCase.past_illness;
 
         //个人史
-        grsPanel.text = tempCase.personal_history;
+        grsPanel.text = curCase.personal_history;
 
         //婚育史
-        hysPamel.text = tempCase.marriage_history;
+        hysPamel.text = curCase.marriage_history;
 
         //月经及生育史
-        yjjsysPanel.text = tempCase.obsterical_history;
+        yjjsysPanel.text = curCase.obsterical_history;
 
         //家族史
-        jzsPanel.text = tempCase.family_history;
+        jzsPanel.text = curCase.family_history;
 
         // Children from index 8 on are removed, which drops any copy appended by an earlier call
         // before a new one is added.
@@ -214,8 +214,8 @@ public class ConditionView : Mediator
         }
 
         // A copy of the complaint section is appended at scale zero, so it is never visible.
-        Transform temp2 = Object.Instantiate(lins,content);
-        temp2.localScale = Vector3.zero;
+        Transform complaintCopy = Object.Instantiate(lins,content);
+        complaintCopy.localScale = Vector3.zero;
 
         isInit = true;
     }
