@@ -28,8 +28,8 @@ public class CheckResultView : Mediator
         CheckParts = new Dictionary<string, string>();
         nerousList = new List<string>();
         physicalList = new List<string>();
-        Transform prefabIllness = Resources.Load<Transform>("Prefabs/UI/Panel/CheckResultPanel");
-        CheckResultPanel = Instantiate<Transform>(prefabIllness, GameManager.UIRoot, false);
+        Transform prefab = Resources.Load<Transform>("Prefabs/UI/Panel/CheckResultPanel");
+        CheckResultPanel = Instantiate<Transform>(prefab, GameManager.UIRoot, false);
         thisCan = CheckResultPanel.GetComponent<CanvasGroup>();
         CheckResultPanel.Find("Panel/CloseButton").GetComponent<Button>().onClick.AddListener(ClosePanel);
         titleText = CheckResultPanel.Find("Panel/TitleText").GetComponent<Text>();
@@ -104,7 +104,7 @@ public class CheckResultView : Mediator
     /// </summary>
     private void OpenPanel(string check)
     {
-        bool isNerousTemp = check.Split(new char[] { '$' })[1].Equals("1");
+        bool isNervous = check.Split(new char[] { '$' })[1].Equals("1");
         string name = check.Split(new char[] { '$' })[0];
         // Results already fetched come from the cache, so each part is requested from the server
         // only once.
@@ -114,7 +114,7 @@ public class CheckResultView : Mediator
         }
         else
         {
-            OnCheckButtonClick(name, isNerousTemp);
+            OnCheckButtonClick(name, isNervous);
         }
         // Moves the panel to the top so it draws over the views that opened it.
         CheckResultPanel.SetAsLastSibling();
@@ -180,8 +180,8 @@ public class CheckResultView : Mediator
 
         // The part name can contain non-ASCII text, so it is escaped before being used as the
         // slug.
-        string slugStre = WWW.EscapeURL(name);
-        url += GlobalInformation.cur_Case.Id + "&slug=" + slugStre;
+        string slug = WWW.EscapeURL(name);
+        url += GlobalInformation.cur_Case.Id + "&slug=" + slug;
         Dictionary<string, string> myHeaderDic = new Dictionary<string, string>();
         myHeaderDic.Add("Authorization", GlobalInformation.G_UserProfile.authorization);
         // The name and exam type are passed on to the callback, which needs them to file the
@@ -192,19 +192,19 @@ public class CheckResultView : Mediator
     private void CommentProcess(WWW wwwObj, params object[] param)
     {
         string name = (string)param[0];
-        bool isNerous = (bool)param[1];
+        bool isNervous = (bool)param[1];
 
         // Two clicks made before the first reply can send two requests; this check stops the
         // second reply from adding a duplicate key.
         if (!CheckParts.ContainsKey(name))
         {
-            JSONObject jsonO = JSONObject.Parse(wwwObj.text);
+            JSONObject json = JSONObject.Parse(wwwObj.text);
             // Only the first entry of result is used. An empty array throws here.
-            JSONObject viID = jsonO.GetArray("result")[0].Obj;
+            JSONObject firstResult = json.GetArray("result")[0].Obj;
             // Backslashes are removed and each "<n>" marker becomes a line break.
-            string cause = viID.GetString("value").Replace("\\", string.Empty).Replace("<n>", "\n");
-            CheckParts.Add(name, cause);
-            if (isNerous)
+            string resultText = firstResult.GetString("value").Replace("\\", string.Empty).Replace("<n>", "\n");
+            CheckParts.Add(name, resultText);
+            if (isNervous)
             {
                 nerousList.Add(name);
             }
