@@ -50,8 +50,8 @@ public class ResultView : Mediator
 
     private void Initialize()
     {
-        Transform go = Resources.Load<Transform>("Prefabs/UI/Panel/ResultPanel");
-        resultPanel = Object.Instantiate(go, ResultALLView.GetInstance(null).resultAllPanel, false);
+        Transform prefab = Resources.Load<Transform>("Prefabs/UI/Panel/ResultPanel");
+        resultPanel = Object.Instantiate(prefab, ResultALLView.GetInstance(null).resultAllPanel, false);
         thisCan = resultPanel.GetComponent<CanvasGroup>();
         resultItem = Resources.Load<Transform>("Prefabs/UI/Item/resultItem");
         reportItembutton = Resources.Load<Transform>("Prefabs/UI/Item/ReportItem_Button");
@@ -81,15 +81,15 @@ public class ResultView : Mediator
     {
         Dictionary<string, string> headDic = new Dictionary<string, string>();
         headDic.Add("Authorization", GlobalInformation.G_UserProfile.authorization);
-        string URL = GlobalInformation.MainUrl + leveldetailURL + "/" + GlobalInformation.cur_Case.level_id;
-        ServerMgr.GetInstance.GetDataFromServer(URL,null,headDic,initInfo);
+        string url = GlobalInformation.MainUrl + leveldetailURL + "/" + GlobalInformation.cur_Case.level_id;
+        ServerMgr.GetInstance.GetDataFromServer(url,null,headDic,initInfo);
     }
 
     private void initInfo(WWW www, params object[] param)
     {
         JSONObject json = JSONObject.Parse(www.text).GetObject("result");
-        JSONArray jarry = json.GetArray("list");
-        LogListInit(jarry);
+        JSONArray logArray = json.GetArray("list");
+        LogListInit(logArray);
         // The log list is built before the scores are set; both come from the same response.
         SecordInit(json);
     }
@@ -103,13 +103,13 @@ public class ResultView : Mediator
         // The score is treated as out of 100 for the fill; for example, 85 gives a fill of 0.85.
         scorePanel.Find("Image").GetComponent<Image>().fillAmount = resultModel.score/100f;
         scorePanel.Find("Text").GetComponent<Text>().text = resultModel.score + "<size=50>分</size>";
-        Transform botomPanle = resultPanel.Find("TopPanel/Panel");
-        botomPanle.Find("AX").GetComponent<Text>().text = "体检(" + resultModel.tigeScore + ")";
-        botomPanle.Find("AXText").GetComponent<Text>().text = "得分：" + resultModel.tigeTotalScore + "分";
-        botomPanle.Find("Dia").GetComponent<Text>().text = "辅检(" + resultModel.fujianScore + ")";
-        botomPanle.Find("DiaText").GetComponent<Text>().text = "得分："+resultModel.fujianTotalScore+"分";
-        botomPanle.Find("Tre").GetComponent<Text>().text = "诊断(" + resultModel.zhenduanScore + ")";
-        botomPanle.Find("TreText").GetComponent<Text>().text ="得分："+resultModel.zhenduanTotalScore+"分";
+        Transform sectionPanel = resultPanel.Find("TopPanel/Panel");
+        sectionPanel.Find("AX").GetComponent<Text>().text = "体检(" + resultModel.tigeScore + ")";
+        sectionPanel.Find("AXText").GetComponent<Text>().text = "得分：" + resultModel.tigeTotalScore + "分";
+        sectionPanel.Find("Dia").GetComponent<Text>().text = "辅检(" + resultModel.fujianScore + ")";
+        sectionPanel.Find("DiaText").GetComponent<Text>().text = "得分："+resultModel.fujianTotalScore+"分";
+        sectionPanel.Find("Tre").GetComponent<Text>().text = "诊断(" + resultModel.zhenduanScore + ")";
+        sectionPanel.Find("TreText").GetComponent<Text>().text ="得分："+resultModel.zhenduanTotalScore+"分";
 
        
     }
@@ -119,7 +119,7 @@ public class ResultView : Mediator
     /// <param name="resultJson"></param>
     private void LogListInit(JSONArray resultJson)
     {
-        string name = string.Empty;
+        string lastEvent = string.Empty;
         int length = resultJson.Length;
         LevelDetailProxy detailProxy = new LevelDetailProxy(length);
         detailProxy.InsertLevelDetail(resultJson);
@@ -131,9 +131,9 @@ public class ResultView : Mediator
             bool change = false;
             // A header is added whenever the event type differs from the previous entry, so
             // entries that are not contiguous produce repeated headers.
-            if (!name.Equals(levelDetails[j]._event))
+            if (!lastEvent.Equals(levelDetails[j]._event))
             {
-                name = levelDetails[j]._event;
+                lastEvent = levelDetails[j]._event;
                 change = true;
               
             }
@@ -144,13 +144,13 @@ public class ResultView : Mediator
 
     private void AddItemToLogPanel(LevelDetail detail,bool change=false)
     {
-        string str = detail._event;
+        string eventType = detail._event;
         string exam_id = detail.value;
         string exam_name = detail.exam_name;
         UnityEngine.Events.UnityAction action = null;
-        int Title = 0;
+        int iconIndex = 0;
         string optionName = string.Empty;
-        switch (str)
+        switch (eventType)
         {
             case "physical":
                 // Type 2 gets the "$1" suffix and any other type gets "$0"; ParsingView maps type
@@ -160,7 +160,7 @@ public class ResultView : Mediator
                 {
                     Facade.Instance.ExcuteToView(new INotifier("CheckResultView", "Open", id, Name));
                 };
-                Title = 0;
+                iconIndex = 0;
                 optionName = "体检";
                 break;
             case "lab_exam":
@@ -168,7 +168,7 @@ public class ResultView : Mediator
                 {
                     Facade.Instance.ExcuteToView(new INotifier("ReportResultView", "Open", exam_id, Name));
                 };
-                Title = 1;
+                iconIndex = 1;
                 optionName = "辅检";
                 break;
             case "diagnosis":
@@ -177,42 +177,42 @@ public class ResultView : Mediator
                 action = delegate
                 {
                  };
-                Title = 2;
+                iconIndex = 2;
                 optionName = "诊断";
                 break;
             case "treatment":
                 action = delegate
                 {
                 };
-                Title = 3;
+                iconIndex = 3;
                 optionName = "治疗";
                 break;
-            // An unknown event type keeps Title 0 and an empty header name, and its row has no
+            // An unknown event type keeps iconIndex 0 and an empty header name, and its row has no
             // handler.
             default:
                 break;
         }
         if (change)
         {
-            Object.Instantiate(resultItem, content, false).GetComponent<ResultItemOption>().Option(Title,optionName);
+            Object.Instantiate(resultItem, content, false).GetComponent<ResultItemOption>().Option(iconIndex,optionName);
         }
         LogInfoHandle(exam_id, exam_name, 10, action);
     }
 
-    private void LogInfoHandle(string exam_id, string exam_name, int _length, UnityEngine.Events.UnityAction _action)
+    private void LogInfoHandle(string exam_id, string exam_name, int _maxLength, UnityEngine.Events.UnityAction _action)
     {
-        Transform temp;
+        Transform item;
         // This one exam name is replaced before display, but the truncation below starts again
-        // from the original name, so the replacement is lost when the name is longer than _length.
-        string _exam_name = exam_name.Equals("肝门直肠")?"肛门直肠":exam_name;
-        if (exam_name.Length > _length)
+        // from the original name, so the replacement is lost when the name is longer than _maxLength.
+        string displayName = exam_name.Equals("肝门直肠")?"肛门直肠":exam_name;
+        if (exam_name.Length > _maxLength)
         {
-            _exam_name = exam_name.Substring(0, _length) + "...";
+            displayName = exam_name.Substring(0, _maxLength) + "...";
         }
-        temp = Object.Instantiate(reportItembutton, content, false);
-        Button button = temp.GetComponentInChildren<Button>();
+        item = Object.Instantiate(reportItembutton, content, false);
+        Button button = item.GetComponentInChildren<Button>();
         button.name = exam_id;
-        button.GetComponentInChildren<Text>().text = _exam_name;
+        button.GetComponentInChildren<Text>().text = displayName;
         if (_action != null)
             button.onClick.AddListener(_action);
     }
