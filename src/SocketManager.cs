@@ -16,7 +16,7 @@ public class SocketManager : Base {
 
     private byte[] receiveBytes;//存储接受数据的字节变量
 
-    private int index;
+    private int reconnectCount;
 /// <summary>
 /// 链接服务器
 /// </summary>
@@ -27,8 +27,8 @@ public void Connect(string _currIP=null) {
         {
             clientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             IPAddress _ip = IPAddress.Parse(curIP);
-            IPEndPoint _end = new IPEndPoint(_ip, AppConst.SocketPort);
-            IAsyncResult _ar = clientSocket.BeginConnect(_end, ConnectSuccess, clientSocket);
+            IPEndPoint _endPoint = new IPEndPoint(_ip, AppConst.SocketPort);
+            IAsyncResult _ar = clientSocket.BeginConnect(_endPoint, ConnectSuccess, clientSocket);
 			
 			//超过5秒钟无反应，则表示超时，取消此连接请求
 			bool _isSuccess = _ar.AsyncWaitHandle.WaitOne(5000, true);
@@ -39,7 +39,7 @@ public void Connect(string _currIP=null) {
             else
             {
                 clientSocket.EndConnect(_ar);
-                index = 0;
+                reconnectCount = 0;
                 StartReceiveMSG();
             }
 			
@@ -59,15 +59,15 @@ public void Connect(string _currIP=null) {
     {
         _max = _max==0 ? 3 : _max;
         Close();
-        index += 1;
-        if (index <= _max)
+        reconnectCount += 1;
+        if (reconnectCount <= _max)
         {
             Connect(curIP);
         }
         else
         {
             GlobalMethods.Debug_LogError(string.Format("尝试重新链接次数已超过{0}次，与服务器链接已断开",_max));
-            index = 0;
+            reconnectCount = 0;
         }
     }
 
@@ -159,7 +159,7 @@ public void Connect(string _currIP=null) {
         }
         try
         {
-            IAsyncResult _ar = clientSocket.BeginSend(_sendBytes, 0, _sendBytes.Length, 0, SendSuccess, clientSocket);
+            IAsyncResult _ar = clientSocket.BeginSend(_sendBytes, 0, _sendBytes.Length, SocketFlags.None, SendSuccess, clientSocket);
             bool _isSuccess = _ar.AsyncWaitHandle.WaitOne(5000, true);
             if (!_isSuccess)
             {
