@@ -51,10 +51,10 @@ public class IllnessView : Mediator
         illnessPanel = GameObject.Instantiate(illnessMould, GameManager.UIRoot, false);
 
         thisCan = illnessPanel.GetComponent<CanvasGroup>();
-        Button ClostBtn = illnessPanel.Find("TitlePanel/CloseButton").GetComponent<Button>();
+        Button closeButton = illnessPanel.Find("TitlePanel/CloseButton").GetComponent<Button>();
         // Closing asks for confirmation first; ClosePanel runs only when the warning window's
         // action is invoked.
-        ClostBtn.onClick.AddListener(() =>
+        closeButton.onClick.AddListener(() =>
         {      
           UnityEngine.Events.UnityAction [] action = new UnityEngine.Events.UnityAction[] {ClosePanel };
           WindowInfo warningWindow = new WindowInfo("病例未完成，确定要离开？",action,null,true);
