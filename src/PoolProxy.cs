@@ -103,19 +103,19 @@ public class PoolProxy : BaseProxy<PoolModel>
     /// <returns></returns>
     GameObject InsertPool()
     {
-        GameObject objBase = UnityEngine.Object.Instantiate(poolModel.Prefab);
-        objBase.transform.SetParent(poolModel.Parent);
-        objBase.transform.localPosition = Vector3.zero;
-        objBase.transform.localRotation = Quaternion.identity;
+        GameObject newObject = UnityEngine.Object.Instantiate(poolModel.Prefab);
+        newObject.transform.SetParent(poolModel.Parent);
+        newObject.transform.localPosition = Vector3.zero;
+        newObject.transform.localRotation = Quaternion.identity;
 
-        poolModel.PoolList.Add(objBase);
-        objBase.SetActive(false);
+        poolModel.PoolList.Add(newObject);
+        newObject.SetActive(false);
 
         if (poolModel.PoolList.Count > poolModel.PoolMaxSize)
         {
             StartCoroutine(OptimizeModel(poolModel));
         }
-        return objBase;
+        return newObject;
     }
 
     /// <summary>
@@ -131,8 +131,8 @@ public class PoolProxy : BaseProxy<PoolModel>
         {
             for (int i = 0; i < poolModel.PoolList.Count; i++)
             {
-                GameObject cObj = poolModel.PoolList[i] as GameObject;
-                if (cObj != null && !cObj.activeSelf)
+                GameObject candidate = poolModel.PoolList[i] as GameObject;
+                if (candidate != null && !candidate.activeSelf)
                 {
                     index = i;
                 }
