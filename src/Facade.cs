@@ -117,7 +117,7 @@ public class Facade : MonoBehaviour
         // Requires a scene object named "GameManager". Once found, it is cached statically.
         var managerObject = AppGameManager.AddComponent<T>();
         managerDictionary.Add(_managerName, managerObject);
-        return (T)(object)managerObject;
+        return managerObject;
     }
 
     /// <summary>
