@@ -56,7 +56,7 @@ public class AppConst
     /// <summary>
     /// 最后打开view的名字
     /// </summary>
-    public static string LastOPenViewName = string.Empty;
+    public static string LastOpenViewName = string.Empty;
 
     /// <summary>
     /// 当前打开的view的名字

@@ -59,7 +59,7 @@ public class Facade : MonoBehaviour
 	/// </summary>
 	public void RegisterView(Mediator _mediator)
 	{
-		view.ResiterMediator(_mediator);
+		view.RegisterMediator(_mediator);
     }
 
 	/// <summary>
@@ -79,11 +79,11 @@ public class Facade : MonoBehaviour
     /// <summary>
     /// 指令通行证
     /// </summary>
-    public void ExcuteToController(INotifier inotifire)
+    public void ExcuteToController(INotifier _inotifier)
     {
-        if(!inotifire.Equals(null))
+        if(!_inotifier.Equals(null))
         {
-			controller.ExcuteCommand(inotifire);
+			controller.ExcuteCommand(_inotifier);
 		}
     }
     #endregion

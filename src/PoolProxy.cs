@@ -169,7 +169,7 @@ public class PoolProxy : BaseProxy<PoolModel>
     /// <summary>
     /// 回收所有的对象
     /// </summary>
-    public void ColletAllObjects()
+    public void CollectAllObjects()
     {
         if (poolModel == null)
         {

@@ -40,7 +40,7 @@ public class View
     /// 记录对象
     /// </summary>
     /// <param name="_mediator"></param>
-    public void ResiterMediator(Mediator _mediator)
+    public void RegisterMediator(Mediator _mediator)
     {
         if (!ContainsValue(_mediator))
         {
@@ -136,7 +136,7 @@ public class View
         }
         else
         {
-            ResiterMediator(_mediator);
+            RegisterMediator(_mediator);
         }
     }
 

@@ -47,7 +47,7 @@ public class WarningView : Mediator
         cancleButton = buttons.Find("CancleButton").GetComponent<Button>();
     }
 
-    public void ShowOrhide(bool isShow)
+    public void ShowOrHide(bool isShow)
     {
         thisCanGroup.blocksRaycasts = isShow;
         thisCanGroup.alpha = isShow ? 1 : 0;
@@ -94,7 +94,7 @@ public class WarningView : Mediator
             }
         }
         // Added after the caller's actions, so the dialog closes only after they have run.
-        okButton.onClick.AddListener(delegate { ShowOrhide(false); });
+        okButton.onClick.AddListener(delegate { ShowOrHide(false); });
         if (_cancleAction != null)
         {
             foreach (var item in _cancleAction)
@@ -112,9 +112,9 @@ public class WarningView : Mediator
             SetButtons(_showOkButton: true, _showCancleButton: false);
         }
 
-        cancleButton.onClick.AddListener(delegate { ShowOrhide(false); });
+        cancleButton.onClick.AddListener(delegate { ShowOrHide(false); });
         warningPanel.SetAsLastSibling();
-        ShowOrhide(true);
+        ShowOrHide(true);
     }
 
     /// <summary>
@@ -126,7 +126,7 @@ public class WarningView : Mediator
         SetButtons(_showOkButton: false, _showCancleButton: false, _hideOkText: false, _hideCancleText: false);
         warningPanel.SetAsLastSibling();
         infoText.text = _tips;
-        ShowOrhide(true);
+        ShowOrHide(true);
     }
 
     public override List<string> MsgList
@@ -158,7 +158,7 @@ public class WarningView : Mediator
                 ShowWarningView(_info.Info,_info.OkAction,_info.CancleAction,_info.BtnShow); 
                 break;
             case "HideWarningView":
-                ShowOrhide(false); 
+                ShowOrHide(false); 
                 break;
         }
     }

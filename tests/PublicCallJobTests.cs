@@ -183,7 +183,7 @@ public class PublicCallJobTests
         Assert.True(c != null && c.activeSelf);
         GameObject d = pools.GetGameObject("TestPool");
         Assert.True(d != null && d != c && d.activeSelf);
-        proxy.ColletAllObjects();
+        proxy.CollectAllObjects();
         Assert.False(c.activeSelf || d.activeSelf);
         Assert.Null(pools.GetGameObject("NoSuchPool"));
     }
@@ -236,7 +236,7 @@ public class PublicCallJobTests
     public void Job27_UIHelperComponents()
     {
         AppHarness.Start(); // the default case opens over the menu
-        SelelctOption option = GameManager.UIRoot.GetComponentsInChildren<SelelctOption>(true).Single();
+        SelectOption option = GameManager.UIRoot.GetComponentsInChildren<SelectOption>(true).Single();
         AppHarness.Do("slide InfoPanel/SelectPanel 1");
         Assert.Equal("评论", option.text.text);
         Assert.Same(option.sprite[1], option.bg.sprite);

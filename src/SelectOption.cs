@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-public class SelelctOption : MonoBehaviour {
+public class SelectOption : MonoBehaviour {
 
 	public Sprite[] sprite;
 	public string[] describe;
