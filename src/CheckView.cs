@@ -17,7 +17,7 @@ public class CheckView : Mediator
     private Transform checkPanel;//检查界面
     private CanvasGroup thisCan;//界面显示层级
 
-    private CanvasGroup ForntPanel, BackPanel;//正反面
+    private CanvasGroup FrontPanel, BackPanel;//正反面
     private Image LeftFillImage;//左侧选项填充
     private Toggle nervousButton;//神经性
     private Transform content;//神经性列表打开面板
@@ -82,7 +82,7 @@ public class CheckView : Mediator
         checkPanel = Object.Instantiate(_go, IllnessView.GetInstance().illnessPanel, false);
         thisCan = checkPanel.GetComponent<CanvasGroup>();
 
-        ForntPanel = checkPanel.Find("MidPanel/FrontPanel").GetComponent<CanvasGroup>();
+        FrontPanel = checkPanel.Find("MidPanel/FrontPanel").GetComponent<CanvasGroup>();
         BackPanel = checkPanel.Find("MidPanel/BackPanel").GetComponent<CanvasGroup>();
 
         checkPanel.Find("LiftPanel/SelectPanel").GetComponent<Slider>().onValueChanged.AddListener(Option);
@@ -106,14 +106,14 @@ public class CheckView : Mediator
         foreach (var item in partButton)
         {
             // The listener reads item.name at click time, not when it is added, so the names that
-            // RefleshCheckOption writes decide what a click sends.
+            // RefreshCheckOption writes decide what a click sends.
             item.onClick.AddListener(() =>
             {
                 OnCheckButtonClick(item.name);
             });
         }
 
-        foreach (Transform item in ForntPanel.transform)
+        foreach (Transform item in FrontPanel.transform)
         {
             item.GetComponent<Button>().onClick.AddListener(()=> {
                 SelectOption(item.name);
@@ -210,8 +210,8 @@ public class CheckView : Mediator
     {
         //正面
         bool show = value < 0.5f;
-        ForntPanel.alpha = show ? 1 : 0;
-        ForntPanel.blocksRaycasts = show;
+        FrontPanel.alpha = show ? 1 : 0;
+        FrontPanel.blocksRaycasts = show;
         BackPanel.alpha = show ? 0 : 1;
         BackPanel.blocksRaycasts = !show;
         LeftFillImage.fillAmount = 0;
@@ -244,14 +244,14 @@ public class CheckView : Mediator
             _count = 4;
         }
 
-        RefleshCheckOption(_count, name);
+        RefreshCheckOption(_count, name);
     }
 
     /// <summary>
     /// 刷新添加上选择的内容
     /// </summary>
     /// <param name="count"></param>
-    private void RefleshCheckOption(int count,string name)
+    private void RefreshCheckOption(int count,string name)
     {
         switch (count)
         {

@@ -73,31 +73,31 @@ public class IllnessView : Mediator
         ConditionToggle.onValueChanged.AddListener((bool value) =>
         {
             ConditionToggle.interactable = !value;
-            OnVulaeChange(value, "ConditionView");
+            OnValueChange(value, "ConditionView");
         });
         Toggle CheckToggle = illnessPanel.Find("TottleGroup/CheckToggle").GetComponent<Toggle>();
         CheckToggle.onValueChanged.AddListener((bool value) =>
         {
             CheckToggle.interactable = !value;
-            OnVulaeChange(value, "CheckView");
+            OnValueChange(value, "CheckView");
         });
         Toggle AXToggle = illnessPanel.Find("TottleGroup/AXToggle").GetComponent<Toggle>();
         AXToggle.onValueChanged.AddListener((bool value) =>
         {
             AXToggle.interactable = !value;
-            OnVulaeChange(value, "AXView");
+            OnValueChange(value, "AXView");
         });
         Toggle DiagnosisToggle = illnessPanel.Find("TottleGroup/DiagnosisToggle").GetComponent<Toggle>();
         DiagnosisToggle.onValueChanged.AddListener((bool value) =>
         {
             DiagnosisToggle.interactable = !value;
-            OnVulaeChange(value, "DiagnosisView");
+            OnValueChange(value, "DiagnosisView");
         });
         Toggle TreatmentToggle = illnessPanel.Find("TottleGroup/TreatmentToggle").GetComponent<Toggle>();
         TreatmentToggle.onValueChanged.AddListener((bool value) =>
         {
             TreatmentToggle.interactable = !value;
-            OnVulaeChange(value, "TreatmentView");
+            OnValueChange(value, "TreatmentView");
         });
 
     }
@@ -132,7 +132,7 @@ public class IllnessView : Mediator
     {
         Facade.Instance.ExcuteToController(new INotifier("UICommand", "RemoveView", Name,Name));
         ShowOrHide(false);
-        Reflesh();
+        Refresh();
 
 
     }
@@ -147,7 +147,7 @@ public class IllnessView : Mediator
 
     }
 
-    private void OnVulaeChange(bool check, string name)//check status 
+    private void OnValueChange(bool check, string name)//check status 
     {
         string titleString = string.Empty;
 
@@ -184,12 +184,12 @@ public class IllnessView : Mediator
         // hidden and the new one is shown with the same message.
         Facade.Instance.ExcuteToView(new INotifier(name, "ShowOrHide",check, Name));
     }
-    #region Reflection
+    #region Refresh
     /// <summary>
     /// Tears down the panel and every view registered for this case, so the next Open builds them
     /// again from prefabs; the static instance field is not cleared here.
     /// </summary>
-    private void Reflesh()
+    private void Refresh()
     {
         Destroy(illnessPanel.gameObject);
         Facade.Instance.RemoveView("IllnessView");

@@ -37,8 +37,8 @@ public class MenuView : Mediator
     private const string searchUrl = "/api/case_history/search";
     #endregion
     private Transform CaseListPanel;//主面板
-    private Transform MenuButtonPerfab;
-    private Transform CaseSunmaryPerfab;//刷新这个子元素
+    private Transform MenuButtonPrefab;
+    private Transform CaseSummaryPrefab;//刷新这个子元素
     private CanvasGroup thisCan;//自身CanvasGroup
 
     //share
@@ -98,15 +98,15 @@ public class MenuView : Mediator
 
         
 
-        MenuButtonPerfab = CaseListPanel.Find("MenuScroll View/Viewport/PerfabButton");
+        MenuButtonPrefab = CaseListPanel.Find("MenuScroll View/Viewport/PerfabButton");
 
         searchInput = CaseListPanel.Find("SearchBox").GetComponent<InputField>();
         searchInput.onEndEdit.AddListener(SearchListIE);
-        searchInput.transform.Find("ClearButton").GetComponent<Button>().onClick.AddListener(SearchReflesh);
+        searchInput.transform.Find("ClearButton").GetComponent<Button>().onClick.AddListener(SearchRefresh);
         searchInput.transform.Find("SearchButton").GetComponent<Button>().onClick.AddListener(() => SearchListIE(searchInput.text));
         ListScrollView = CaseListPanel.Find("ListScroll View");
 
-        CaseSunmaryPerfab = ListScrollView.Find("Viewport/CaseSunmary");
+        CaseSummaryPrefab = ListScrollView.Find("Viewport/CaseSunmary");
 
         infinitylist = ListScrollView.Find("Viewport/Content").GetComponent<InfinityList>();
 
@@ -114,7 +114,7 @@ public class MenuView : Mediator
 
         // Pools 30 case-summary items so the infinite list can reuse rows instead of instantiating
         // one per case.
-        Facade.Instance.GetManager<PoolManager>("PoolManager").AddPoolModel("CaseSunmary", string.Empty, GameManager.UIRoot, 30, CaseSunmaryPerfab.gameObject, false, false);
+        Facade.Instance.GetManager<PoolManager>("PoolManager").AddPoolModel("CaseSunmary", string.Empty, GameManager.UIRoot, 30, CaseSummaryPrefab.gameObject, false, false);
     }
 
 
@@ -138,7 +138,7 @@ public class MenuView : Mediator
     }
     private void OpenPanel()
     {
-        MenuInis();
+        MenuInit();
         Facade.Instance.ExcuteToController(new INotifier("UICommand", "AddView", Name, Name));
         ShowOrHide(true);
 
@@ -156,7 +156,7 @@ public class MenuView : Mediator
         thisCan.blocksRaycasts = isShow;
     }
 
-    private void MenuInis()
+    private void MenuInit()
     {
         Dictionary<string, string> head = new Dictionary<string, string>();
         head.Add("Authorization", GlobalInformation.G_UserProfile.authorization);
@@ -180,7 +180,7 @@ public class MenuView : Mediator
         {
             string department_id = jsonArr[i].Obj.GetString("department_id");
             string department_name = jsonArr[i].Obj.GetString("name");
-            Transform department = GameObject.Instantiate(MenuButtonPerfab);
+            Transform department = GameObject.Instantiate(MenuButtonPrefab);
             department.localScale = Vector3.one;
             department.SetParent(menuParent, false);
             // The button's name stores the department id; CaseListIE reads it back to build the
@@ -246,7 +246,7 @@ public class MenuView : Mediator
         ServerMgr.GetInstance.GetDataFromServer(tempURL, null, head, InitSearchList);
     }
 
-    private void SearchReflesh()
+    private void SearchRefresh()
     {
         (ListScrollView as RectTransform).offsetMax = Vector2.zero;
         OnSelectDepartment(preSelectMenu);

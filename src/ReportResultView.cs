@@ -103,7 +103,7 @@ public class ReportResultView : Mediator
         }else
         {
             waitingID = checkID;
-            ReportResultInis(checkID);
+            ReportResultInit(checkID);
         }
         // The panel is registered with the UI command before it is shown; ClosePanel removes it
         // again.
@@ -126,7 +126,7 @@ public class ReportResultView : Mediator
         thisCan.alpha = isShow ? 1 : 0;
         thisCan.blocksRaycasts = isShow;
     }
-    private void ReportResultInis(string checkID)
+    private void ReportResultInit(string checkID)
     {
         Dictionary<string, string> headDic = new Dictionary<string, string>();
         headDic.Add("Authorization", GlobalInformation.G_UserProfile.authorization);

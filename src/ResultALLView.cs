@@ -77,17 +77,17 @@ public class ResultALLView : Mediator
             // A toggle that is on cannot be clicked again, so the active tab cannot be switched
             // off by itself.
             resultToggle.interactable = !value;
-            OnVulaeChange(value,"ResultView");
+            OnValueChange(value,"ResultView");
         });
         Toggle parsing = resultAllPanel.Find("TottleGroup/ParsingToggle").GetComponent<Toggle>();
         parsing.onValueChanged.AddListener((bool value) => {
             parsing.interactable=!value;
-            OnVulaeChange(value, "ParsingView");
+            OnValueChange(value, "ParsingView");
         });
         Toggle evaluateToggle = resultAllPanel.Find("TottleGroup/EvaluateToggle").GetComponent<Toggle>();
         evaluateToggle.onValueChanged.AddListener((bool value) => {
             evaluateToggle.interactable = !value;
-            OnVulaeChange(value, "EvaluateView");
+            OnValueChange(value, "EvaluateView");
         });
     }
 
@@ -123,7 +123,7 @@ public class ResultALLView : Mediator
         Facade.Instance.ExcuteToController(new INotifier("UICommand", "RemoveView", this.Name, this.Name));
         ShowOrHide(false);
         Facade.Instance.ExcuteToView(new INotifier("CaseView", "Close", null, null));
-        Reflesh();
+        Refresh();
     }
 
     private void OpenPanel()
@@ -136,7 +136,7 @@ public class ResultALLView : Mediator
         Facade.Instance.ExcuteToController(new INotifier("UICommand", "AddView", this.Name, this.Name));
         ShowOrHide(true);
     }
-    private void OnVulaeChange(bool check,string name)
+    private void OnValueChange(bool check,string name)
     {
         string title = string.Empty;
         switch (name)
@@ -159,7 +159,7 @@ public class ResultALLView : Mediator
     /// Destroys the panel and removes all four result views from the facade, so the next case
     /// builds them from scratch; the child panels are destroyed with this panel.
     /// </summary>
-    private void Reflesh()
+    private void Refresh()
     {
         Object.Destroy(this.resultAllPanel.gameObject);
         Facade.Instance.RemoveView("ResultALLView");

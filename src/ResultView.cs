@@ -91,11 +91,11 @@ public class ResultView : Mediator
         JSONArray logArray = json.GetArray("list");
         LogListInit(logArray);
         // The log list is built before the scores are set; both come from the same response.
-        SecordInit(json);
+        ScoreInit(json);
     }
 
     //初始化分数
-    private void SecordInit(JSONObject resultJson)
+    private void ScoreInit(JSONObject resultJson)
     {
         ResultRecordProxy recordProxy = new ResultRecordProxy();
         ResultRecordModel resultModel = recordProxy.InsertResultScore(resultJson);
