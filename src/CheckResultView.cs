@@ -26,7 +26,7 @@ public class CheckResultView : Mediator
     private void Initialize()
     {
         CheckParts = new Dictionary<string, string>();
-        nerousList = new List<string>();
+        nervousList = new List<string>();
         physicalList = new List<string>();
         Transform prefab = Resources.Load<Transform>("Prefabs/UI/Panel/CheckResultPanel");
         CheckResultPanel = Instantiate<Transform>(prefab, GameManager.UIRoot, false);
@@ -52,7 +52,7 @@ public class CheckResultView : Mediator
     /// Names of the fetched parts split by exam type, in the order they were first fetched. They
     /// are exposed for other views to read.
     /// </summary>
-    public List<string> NerousList { get { return nerousList; } }
+    public List<string> NervousList { get { return nervousList; } }
     public List<string> PhysicalList { get { return physicalList; } }
 
     public override string Name
@@ -155,7 +155,7 @@ public class CheckResultView : Mediator
     private Text content;
     private Text titleText;
     private Dictionary<string, string> CheckParts;
-    private List<string> nerousList;
+    private List<string> nervousList;
     private List<string> physicalList;
     //体检
     private const string TiJianURL = @"/api/physical_exam/result";
@@ -186,10 +186,10 @@ public class CheckResultView : Mediator
         myHeaderDic.Add("Authorization", GlobalInformation.G_UserProfile.authorization);
         // The name and exam type are passed on to the callback, which needs them to file the
         // result.
-        ServerMgr.GetInstance.GetDataFromServer(url, null, myHeaderDic, CommentProcess, null, name, nervous);
+        ServerMgr.GetInstance.GetDataFromServer(url, null, myHeaderDic, ResultProcess, null, name, nervous);
     }
 
-    private void CommentProcess(WWW wwwObj, params object[] param)
+    private void ResultProcess(WWW wwwObj, params object[] param)
     {
         string name = (string)param[0];
         bool isNervous = (bool)param[1];
@@ -206,7 +206,7 @@ public class CheckResultView : Mediator
             CheckParts.Add(name, resultText);
             if (isNervous)
             {
-                nerousList.Add(name);
+                nervousList.Add(name);
             }
             else
             {

@@ -32,7 +32,7 @@ public class ConditionView : Mediator
     xdsPanel,//现代史
     jwsPanel,//既往史
     grsPanel,//个人史
-    hysPamel,//婚育史
+    hysPanel,//婚育史
     yjjsysPanel,//月经及生育史
     jzsPanel;//家族史
 
@@ -105,7 +105,7 @@ public class ConditionView : Mediator
         grsPanel = content.Find("GRSPanel/Text").GetComponent<Text>();
 
         //婚育史
-        hysPamel = content.Find("HYSPanel/Text").GetComponent<Text>();
+        hysPanel = content.Find("HYSPanel/Text").GetComponent<Text>();
 
         //月经及生育史
         yjjsysPanel = content.Find("YJJSYSPanel/Text").GetComponent<Text>();
@@ -195,7 +195,7 @@ public class ConditionView : Mediator
         grsPanel.text = curCase.personal_history;
 
         //婚育史
-        hysPamel.text = curCase.marriage_history;
+        hysPanel.text = curCase.marriage_history;
 
         //月经及生育史
         yjjsysPanel.text = curCase.obsterical_history;

@@ -296,25 +296,25 @@ public class DataBaseProxy
     /// <summary>
     /// 删除表
     /// </summary>
-    /// <param name="_tablelName"></param>
+    /// <param name="_tableName"></param>
     /// <returns></returns>
-    public SqliteDataReader DeleteTable(string _tablelName)
+    public SqliteDataReader DeleteTable(string _tableName)
     {
-        string query = "DROP TABLE " + '"' + _tablelName + '"';
+        string query = "DROP TABLE " + '"' + _tableName + '"';
         return ExecuteQuery(query);
     }
 
     /// <summary>
     /// 根据表中的某项，或多项来删除信息
     /// </summary>
-    /// <param name="_tablelName"></param>
+    /// <param name="_tableName"></param>
     /// <param name="_cols"></param>
     /// <param name="_colsValues"></param>
     /// <returns></returns>
-    public SqliteDataReader DeleteInfoByOR(string _tablelName, string[] _cols, string[] _colsValues)
+    public SqliteDataReader DeleteInfoByOR(string _tableName, string[] _cols, string[] _colsValues)
     {
         SqliteParameter[] parameters = new SqliteParameter[_colsValues.Length];
-        string query = "DELETE FROM " + _tablelName + " WHERE " + _cols[0] + " = @d0";
+        string query = "DELETE FROM " + _tableName + " WHERE " + _cols[0] + " = @d0";
         for (int i = 0; i < _colsValues.Length; i++)
         {
             query += " OR " + _cols[i] + " = @d" + i;
@@ -326,14 +326,14 @@ public class DataBaseProxy
     /// <summary>
     /// 根据多项项来删除信息
     /// </summary>
-    /// <param name="_tablelName"></param>
+    /// <param name="_tableName"></param>
     /// <param name="_cols"></param>
     /// <param name="_colsValues"></param>
     /// <returns></returns>
-    public SqliteDataReader DeleteInfoByAND(string _tablelName, string[] _cols, string[] _colsValues)
+    public SqliteDataReader DeleteInfoByAND(string _tableName, string[] _cols, string[] _colsValues)
     {
         SqliteParameter[] parameters = new SqliteParameter[_colsValues.Length];
-        string query = "DELETE FROM " + _tablelName + " WHERE " + _cols[0] + " = @d0";
+        string query = "DELETE FROM " + _tableName + " WHERE " + _cols[0] + " = @d0";
         for (int i = 0; i < _colsValues.Length; i++)
         {
             query += " AND " + _cols[i] + " = @d" + i;

@@ -131,13 +131,13 @@ public class ParsingView : Mediator
                 string id = item.Obj.GetString("slug");
                 // Type 1 gets the "$0" suffix and any other type gets "$1"; both branches append
                 // the same suffix. CheckResultView receives the slug with this suffix.
-                bool isImprtial = item.Obj.GetNumber("type").Equals(1)?false:true;
-                if (isImprtial)
+                bool isNervous = item.Obj.GetNumber("type").Equals(1)?false:true;
+                if (isNervous)
                 {
-                    id += isImprtial ? "$1" : "$0";
+                    id += isNervous ? "$1" : "$0";
                 }else
                 {
-                    id += isImprtial ? "$1" : "$0";
+                    id += isNervous ? "$1" : "$0";
                 }
                 action = delegate
                 {

@@ -44,7 +44,7 @@ public class SortAndSearchView : Mediator {
     /// <summary>
     /// 选中的诊断项目ID列表
     /// </summary>
-    private List<string> SelectedDianosisIDList;
+    private List<string> SelectedDiagnosisIDList;
     /// <summary>
     /// 选中的治疗项目ID列表
     /// </summary>
@@ -72,8 +72,8 @@ public class SortAndSearchView : Mediator {
         //存储选中的界面
         SelectedAXIdList = new Dictionary<string, string>();
         // Slot 0 is reserved for the main diagnosis and starts as the empty string; RemoveAt(0)
-        // and SelectedDianosisIDList[0] elsewhere depend on this list never being empty.
-        SelectedDianosisIDList = new List<string>() { String.Empty };
+        // and SelectedDiagnosisIDList[0] elsewhere depend on this list never being empty.
+        SelectedDiagnosisIDList = new List<string>() { String.Empty };
         SelectedTreatmentIDList = new List<string>();
         //初始化界面
         sortAndSearchPanel = Instantiate(Resources.Load<GameObject>("Prefabs/UI/Panel/SortAndSearchPanel"), IllnessView.GetInstance(null).illnessPanel).transform;
@@ -215,7 +215,7 @@ public class SortAndSearchView : Mediator {
                 _toggle.interactable = !SelectedAXIdList.ContainsKey(_go.name);
                 break;
             case AppConst.PanelType.Diagnose:
-                _toggle.interactable = !SelectedDianosisIDList.Contains(_go.name);
+                _toggle.interactable = !SelectedDiagnosisIDList.Contains(_go.name);
                 break;
             case AppConst.PanelType.Treatment:
                 _toggle.interactable = !SelectedTreatmentIDList.Contains(_go.name);
@@ -241,12 +241,12 @@ public class SortAndSearchView : Mediator {
 
                         // In main mode slot 0 always holds the single main diagnosis; it is
                         // replaced rather than appended, keeping the list length unchanged.
-                        SelectedDianosisIDList.RemoveAt(0);
-                        SelectedDianosisIDList.Insert(0, _id);
+                        SelectedDiagnosisIDList.RemoveAt(0);
+                        SelectedDiagnosisIDList.Insert(0, _id);
                     }
                     else {
-                        if (!SelectedDianosisIDList.Contains(_id)) {
-                            SelectedDianosisIDList.Add(_id);
+                        if (!SelectedDiagnosisIDList.Contains(_id)) {
+                            SelectedDiagnosisIDList.Add(_id);
                         }
                     }
                     break;
@@ -266,17 +266,17 @@ public class SortAndSearchView : Mediator {
                     break;
                 case AppConst.PanelType.Diagnose:
                     if (mainOrMinor) {
-                        SelectedDianosisIDList.RemoveAt(0);
+                        SelectedDiagnosisIDList.RemoveAt(0);
                         // Unticking the main diagnosis puts the empty placeholder back so slot 0
                         // still exists.
-                        SelectedDianosisIDList.Insert(0, string.Empty);
+                        SelectedDiagnosisIDList.Insert(0, string.Empty);
                     }
                     else {
                         // In minor mode the main diagnosis in slot 0 is never removed, even if it
                         // is unticked.
-                        if (!SelectedDianosisIDList[0].Equals(_id))
+                        if (!SelectedDiagnosisIDList[0].Equals(_id))
 
-                            SelectedDianosisIDList.Remove(_id);
+                            SelectedDiagnosisIDList.Remove(_id);
                     }
                     break;
                 case AppConst.PanelType.Treatment:
@@ -635,8 +635,8 @@ public class SortAndSearchView : Mediator {
     }
 
     private void diaOption(string id, Toggle toggle) {
-        bool _first = SelectedDianosisIDList[0].Equals(id);
-        bool _exist = SelectedDianosisIDList.Contains(id);
+        bool _first = SelectedDiagnosisIDList[0].Equals(id);
+        bool _exist = SelectedDiagnosisIDList.Contains(id);
         if (mainOrMinor) {
             // In main mode a diagnosis already chosen as minor cannot be picked as main; the rest
             // join the toggle group so only one main can be on.
@@ -665,9 +665,9 @@ public class SortAndSearchView : Mediator {
                 break;
             case AppConst.PanelType.Diagnose:
                 if (mainOrMinor)
-                    Facade.Instance.ExcuteToView(new INotifier("DiagnosisView", "MainButtonInit", SelectedDianosisIDList, this.Name));
+                    Facade.Instance.ExcuteToView(new INotifier("DiagnosisView", "MainButtonInit", SelectedDiagnosisIDList, this.Name));
                 else
-                    Facade.Instance.ExcuteToView(new INotifier("DiagnosisView", "MinorButtonInit", SelectedDianosisIDList, this.Name));
+                    Facade.Instance.ExcuteToView(new INotifier("DiagnosisView", "MinorButtonInit", SelectedDiagnosisIDList, this.Name));
 
                 break;
             case AppConst.PanelType.Treatment:
@@ -677,15 +677,15 @@ public class SortAndSearchView : Mediator {
                 // Earlier exam choices are read from other views so the treatment post carries the
                 // whole case.
                 List<string> _axList = AXReportView.GetInstance(null).Existlist; //检验回传
-                List<string> _nerousSetting = CheckResultView.GetInstance(null).NerousList;  //神经肌肉检查回传
+                List<string> _nerousSetting = CheckResultView.GetInstance(null).NervousList;  //神经肌肉检查回传
                 List<string> _physicalSetting = CheckResultView.GetInstance(null).PhysicalList; //体格检查回传
                 if (_axList.Count != 0) {
                     postData.Add("lab_exam_ids", string.Join(",", _axList.ToArray()));
                 }
                 // A list holding only the empty placeholder means nothing was chosen, so
                 // diagnosis_ids is left out of the post.
-                if (SelectedDianosisIDList.Count != 1 || !string.IsNullOrEmpty(SelectedDianosisIDList[0])) {
-                    postData.Add("diagnosis_ids", string.Join(",", SelectedDianosisIDList.ToArray()));
+                if (SelectedDiagnosisIDList.Count != 1 || !string.IsNullOrEmpty(SelectedDiagnosisIDList[0])) {
+                    postData.Add("diagnosis_ids", string.Join(",", SelectedDiagnosisIDList.ToArray()));
                 }
                 if (SelectedTreatmentIDList.Count != 0) {
                     postData.Add("treatment_ids", string.Join(",", SelectedTreatmentIDList.ToArray()));

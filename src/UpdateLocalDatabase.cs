@@ -28,7 +28,7 @@ public class UpdateLocalDatabase : MonoBehaviour
 
 	private string TiJianListUrl = string.Empty;  // 体检列表url  
 	private string FuZhuJianChaListUrl = string.Empty;    // 辅助检查列表url
-	private string ZhiLiaoListUrL = string.Empty; // 治疗列表url
+	private string ZhiLiaoListUrl = string.Empty; // 治疗列表url
 	private string ZhenDuanListUrl = string.Empty;    // 诊断列表url
 
 	private string VersionPath = "http://3d.api.example/api/other/v2/json";    // 版本号路径  
@@ -140,7 +140,7 @@ public class UpdateLocalDatabase : MonoBehaviour
 		if(!TableVersionDicStatic["ZhiLiaoVersion"].Equals(TableVersionDic["ZhiLiaoVersion"]))
 		{
 			TableVersionDic["ZhiLiaoVersion"] = TableVersionDicStatic["ZhiLiaoVersion"];
-			WWW www = new WWW(ZhiLiaoListUrL);
+			WWW www = new WWW(ZhiLiaoListUrl);
 			yield return www;
 			UpdateLocalTableHuge2(VersionType.ZhiLiaoVersion, JSONArray.Parse(www.text));
 		}
@@ -193,7 +193,7 @@ public class UpdateLocalDatabase : MonoBehaviour
 				TiJianListUrl = _result.GetObject("physical").GetString("src").Replace("\\/","/");
 				FuZhuJianChaListUrl = _result.GetObject("lab_exam").GetString("src").Replace("\\/","/");
 				ZhenDuanListUrl = _result.GetObject("diagnosis").GetString("src").Replace("\\/","/");
-				ZhiLiaoListUrL = _result.GetObject("treatment").GetString("src").Replace("\\/","/");
+				ZhiLiaoListUrl = _result.GetObject("treatment").GetString("src").Replace("\\/","/");
 			}
 		}
 		catch (Exception e)
