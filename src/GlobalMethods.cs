@@ -190,11 +190,11 @@ public class GlobalMethods
     /// </summary>
     /// <param name="file"></param>
     /// <returns></returns>
-    public static string md5file(string @file)
+    public static string md5file(string file)
     {
         try
         {
-            FileStream fs = new FileStream(@file, FileMode.Open);
+            FileStream fs = new FileStream(file, FileMode.Open);
             System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
             byte[] retVal = md5.ComputeHash(fs);
             fs.Close();

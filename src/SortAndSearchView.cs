@@ -336,7 +336,7 @@ public class SortAndSearchView : Mediator {
 
     private void TreatmentButtonProcess(Transform _go) {
         buttonName = _go.name;
-        buttonShowName = _go.GetComponentInChildren<Text>().text; ;
+        buttonShowName = _go.GetComponentInChildren<Text>().text;
         int _childCount = MenuPanel.childCount;
         int i = 0;
         for (; i < _childCount; i++) {
@@ -406,7 +406,7 @@ public class SortAndSearchView : Mediator {
         data.tableName = "diag_3d_new_diagnosis";
         if (_go != null) {
             buttonName = _go.name;
-            buttonShowName = _go.GetComponentInChildren<Text>().text; ;
+            buttonShowName = _go.GetComponentInChildren<Text>().text;
             int _childCount = MenuPanel.childCount;
             int i = 0;
             for (; i < _childCount; i++) {
@@ -491,7 +491,7 @@ public class SortAndSearchView : Mediator {
 
     private void AXButtonProcess(Transform _go) {
         buttonName = _go.name;
-        buttonShowName = _go.GetComponentInChildren<Text>().text; ;
+        buttonShowName = _go.GetComponentInChildren<Text>().text;
         // Split(':')[1] needs a ':' in the name; list ids are built as "id:slug" and the root menu
         // name is ":", whose part after the colon is empty and so falls to the last branch.
         string showType = _go.name.Split(':')[1];
