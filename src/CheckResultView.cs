@@ -28,8 +28,8 @@ public class CheckResultView : Mediator
         CheckParts = new Dictionary<string, string>();
         nervousList = new List<string>();
         physicalList = new List<string>();
-        Transform prefab = Resources.Load<Transform>("Prefabs/UI/Panel/CheckResultPanel");
-        CheckResultPanel = Instantiate<Transform>(prefab, GameManager.UIRoot, false);
+        Transform _prefab = Resources.Load<Transform>("Prefabs/UI/Panel/CheckResultPanel");
+        CheckResultPanel = Instantiate<Transform>(_prefab, GameManager.UIRoot, false);
         thisCan = CheckResultPanel.GetComponent<CanvasGroup>();
         CheckResultPanel.Find("Panel/CloseButton").GetComponent<Button>().onClick.AddListener(ClosePanel);
         titleText = CheckResultPanel.Find("Panel/TitleText").GetComponent<Text>();

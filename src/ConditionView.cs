@@ -76,8 +76,8 @@ public class ConditionView : Mediator
     /// </summary>
     private void Initialize()
     {
-        var prefab = Resources.Load<Transform>("Prefabs/UI/Panel/ConditionPanel");
-        conditionPanel = Object.Instantiate(prefab, IllnessView.GetInstance().illnessPanel, false);
+        var _prefab = Resources.Load<Transform>("Prefabs/UI/Panel/ConditionPanel");
+        conditionPanel = Object.Instantiate(_prefab, IllnessView.GetInstance().illnessPanel, false);
         thisCan = conditionPanel.GetComponent<CanvasGroup>();
         content = conditionPanel.Find("Viewport/Content");
 

@@ -63,9 +63,9 @@ public class DiagnosisView : Mediator
     /// </summary>
     private void Initialize()
     {
-        var panelPrefab = Resources.Load<Transform>("Prefabs/UI/Panel/DiagnosisPanel");
+        var _prefab = Resources.Load<Transform>("Prefabs/UI/Panel/DiagnosisPanel");
         diagnosisButtonItem = Resources.Load<Transform>("Prefabs/UI/Item/Diagnosis_Button");
-        diagnosisPanel = Object.Instantiate(panelPrefab, IllnessView.GetInstance().illnessPanel, false);
+        diagnosisPanel = Object.Instantiate(_prefab, IllnessView.GetInstance().illnessPanel, false);
         thisCan = diagnosisPanel.GetComponent<CanvasGroup>();
 
         MainContentPanel = diagnosisPanel.Find("MainDiagnosisItem/Content");

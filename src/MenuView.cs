@@ -89,8 +89,8 @@ public class MenuView : Mediator
     private void Initialize()
     {
         #region UIandButton
-        Transform panelPrefab = Resources.Load<Transform>("Prefabs/UI/Panel/CaseListPanel");
-        CaseListPanel = GameObject.Instantiate<Transform>(panelPrefab, GameManager.UIRoot, false);
+        Transform _prefab = Resources.Load<Transform>("Prefabs/UI/Panel/CaseListPanel");
+        CaseListPanel = GameObject.Instantiate<Transform>(_prefab, GameManager.UIRoot, false);
         thisCan = CaseListPanel.GetComponent<CanvasGroup>();
 
         Button BackBtn = CaseListPanel.Find("TitlePanel/Button").GetComponent<Button>();

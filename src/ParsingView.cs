@@ -54,13 +54,13 @@ public class ParsingView : Mediator
 
     private void Initialize()
     {
-        Transform panelPrefab = Resources.Load<Transform>("Prefabs/UI/Panel/ParsingPanel");
+        Transform _prefab = Resources.Load<Transform>("Prefabs/UI/Panel/ParsingPanel");
 
         resultItem = Resources.Load<Transform>("Prefabs/UI/Item/resultItem");
         reportItembutton = Resources.Load<Transform>("Prefabs/UI/Item/ReportItem_Button");
         // The panel is parented under the result screen's panel, so ResultALLView is created first
         // if it does not exist yet.
-        parsingPanel = Object.Instantiate(panelPrefab, ResultALLView.GetInstance(null).resultAllPanel, false);
+        parsingPanel = Object.Instantiate(_prefab, ResultALLView.GetInstance(null).resultAllPanel, false);
         thisCan = parsingPanel.GetComponent<CanvasGroup>();
         content = parsingPanel.Find("Scroll View/Viewport/Content");
     }
@@ -212,22 +212,22 @@ public class ParsingView : Mediator
         }
     }
     /// <summary>
-    /// Names longer than _length characters are cut and get an ellipsis; for example, with 10 a
+    /// Names longer than _maxLength characters are cut and get an ellipsis; for example, with 10 a
     /// 12-character name shows its first 10 characters followed by "...". The button's GameObject
     /// is renamed to the exam id.
     /// </summary>
-    private void LogInfoHandle(string exam_id, string exam_name, int _length, UnityEngine.Events.UnityAction _action)
+    private void LogInfoHandle(string exam_id, string exam_name, int _maxLength, UnityEngine.Events.UnityAction _action)
     {
         Transform item;
-        string shownName=exam_name;
-        if (exam_name.Length>_length)
+        string displayName=exam_name;
+        if (exam_name.Length>_maxLength)
         {
-            shownName = exam_name.Substring(0, _length) + "...";
+            displayName = exam_name.Substring(0, _maxLength) + "...";
         }
         item = Object.Instantiate(reportItembutton, content, false);
         Button button = item.GetComponentInChildren<Button>();
         button.name = exam_id;
-        button.GetComponentInChildren<Text>().text = shownName;
+        button.GetComponentInChildren<Text>().text = displayName;
         if (_action != null)
             button.onClick.AddListener(_action);
     }

@@ -50,8 +50,8 @@ public class ResultView : Mediator
 
     private void Initialize()
     {
-        Transform prefab = Resources.Load<Transform>("Prefabs/UI/Panel/ResultPanel");
-        resultPanel = Object.Instantiate(prefab, ResultALLView.GetInstance(null).resultAllPanel, false);
+        Transform _prefab = Resources.Load<Transform>("Prefabs/UI/Panel/ResultPanel");
+        resultPanel = Object.Instantiate(_prefab, ResultALLView.GetInstance(null).resultAllPanel, false);
         thisCan = resultPanel.GetComponent<CanvasGroup>();
         resultItem = Resources.Load<Transform>("Prefabs/UI/Item/resultItem");
         reportItembutton = Resources.Load<Transform>("Prefabs/UI/Item/ReportItem_Button");
