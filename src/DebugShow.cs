@@ -22,7 +22,12 @@ public class DebugShow : Mediator
 
     public static DebugShow GetInstance(GameObject _go)
     {
-        return _go.GetComponent<DebugShow>() ?? _go.AddComponent<DebugShow>();
+        DebugShow debugShow = _go.GetComponent<DebugShow>();
+        if (debugShow == null)
+        {
+            debugShow = _go.AddComponent<DebugShow>();
+        }
+        return debugShow;
     }
 
     // Use this for initialization
